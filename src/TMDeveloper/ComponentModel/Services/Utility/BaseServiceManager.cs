@@ -3,6 +3,8 @@ using Agilent.TMFramework.InstrumentIO;
 using Agilent.TMFramework.InstrumentIO.App_Config;
 using Agilent.TMFramework.ComponentModel.Services.Data;
 using Agilent.TMFramework.ComponentModel.Services.Runtime;
+using Agilent.TMFramework.ComponentModel.Services.Station;
+using Agilent.TMFramework.ComponentModel.Services.Utility;
 using Agilent.TMFramework.ComponentModel.Utility;
 using Agilent.TMDeveloper.ComponentModel.Serialization;
 using Agilent.TMDeveloper.ComponentModel.Services;
@@ -497,6 +499,7 @@ public partial class BaseServiceManager : Component, ITmServiceManager, IService
 					if (service == null)
 					{
 						service = Serializer.CreateService(ServiceConfiguration, serviceType);
+						if (service != null) ServiceContainer.AddService(serviceType, service);
 					}
 
 					if (service != null)
