@@ -406,8 +406,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Serialization
 			    if (serviceNode != null)
 				{
 					result = Activator.CreateInstance(serviceType);
-					if (result != null)
-						Configure(result,serviceNode);
 				}
 			}
 			return result;
@@ -421,7 +419,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Serialization
 			ArrayList propertyNodes = new ArrayList ();
 			foreach (XmlNode propNode in mgrNode.ChildNodes)
 			{
-				if (propNode.Attributes["kind"] != null && propNode.Attributes["kind"].InnerText == "AdapterCollection")
+				if (propNode.Attributes != null && propNode.Attributes["kind"] != null && propNode.Attributes["kind"].InnerText == "AdapterCollection")
 				{
 					if ( collection[ propNode.LocalName ] == null )
 						( this as IDesignerSerializationManager ).ReportError ( new Exception( String.Format( "Unable to get the named adapter collection, {0}, from, {1}.", propNode.LocalName, service.GetType().Name ) ) );

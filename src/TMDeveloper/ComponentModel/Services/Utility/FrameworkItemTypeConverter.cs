@@ -10,7 +10,7 @@ namespace Agilent.TMDeveloper.ComponentModel
         {
             public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
             {
-                if (destinationType == typeof(string))
+                if (destinationType == typeof(string) && value != null)
                 {
                     return value.GetType().Name;
                 }
