@@ -695,7 +695,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
 			OnDataViewChanging();
 
-			lock (ListDataSet.DefaultViewManager.SyncRoot)
+			lock (((System.Collections.ICollection)ListDataSet.DefaultViewManager).SyncRoot)
 			{
 				string rowFilter = "Adapter = '" + (adapter.AdapterName ?? string.Empty).Replace("'", "''") + "'";
 
@@ -1177,7 +1177,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 					if (e.Data == null)
 						return;
 					OnDataViewChanging();
-					lock (ListDataSet.DefaultViewManager.SyncRoot)
+					lock (((System.Collections.ICollection)ListDataSet.DefaultViewManager).SyncRoot)
 					{
 						foreach (DataRow row in e.Data.Tables[ComponentManager.ColumnNames.TableName].Rows)
 						{
@@ -1191,7 +1191,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
 				case DataAdapterChangeType.Delete:
 					OnDataViewChanging();
-					lock (ListDataSet.DefaultViewManager.SyncRoot)
+					lock (((System.Collections.ICollection)ListDataSet.DefaultViewManager).SyncRoot)
 					{
 						DataView oldRows = new DataView(ListDataTable, e.RowFilter, "", DataViewRowState.CurrentRows);
 						while (oldRows.Count > 0)

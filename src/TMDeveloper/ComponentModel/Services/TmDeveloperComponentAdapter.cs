@@ -64,7 +64,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services
 
         private DataSet InternalRefresh()
         {
-            DataSet m_dsComponentData = Agilent.TMDeveloper.ComponentModel.Services.ComponentManager.CreateFormattedDataSet();
+            DataSet m_dsComponentData = Agilent.TMDeveloper.ComponentModel.Services.Data.ComponentManager.CreateFormattedDataSet();
 
 			System.Collections.ArrayList TypesToSearch= new ArrayList();
 			System.Collections.ArrayList TypesAssembliesToSearch = new ArrayList();

@@ -108,7 +108,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             public override void AnalyzeType(DataSet dataset, Type type, FileInfo asmFile)
             {
                 if (!IsIviComDriver(type)) { return; }
-                DataRow dRow = ExtractStandardInfo(dataset, type, asmFile, TechnologyName, Services.ResourceKind.Driver.ToString());
+                DataRow dRow = ExtractStandardInfo(dataset, type, asmFile, TechnologyName, Services.ResourceKind.DriverType.ToString());
                 AddColumn(dataset, DriverTypeAnalyzer.TechnologyDataColumnName, typeof(String));
                 dRow[DriverTypeAnalyzer.TechnologyDataColumnName] = TechnologyName;
                 if (!type.IsInterface)
@@ -210,7 +210,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             public override void AnalyzeType(DataSet dataset, Type type, FileInfo asmFile)
             {
                 if (!IsVxiPnpDriver(type)) { return; }
-                DataRow dRow = ExtractStandardInfo(dataset, type, asmFile, TechnologyName, Services.ResourceKind.Driver.ToString());
+                DataRow dRow = ExtractStandardInfo(dataset, type, asmFile, TechnologyName, Services.ResourceKind.DriverType.ToString());
                 AddColumn(dataset, DriverTypeAnalyzer.TechnologyDataColumnName, typeof(String));
                 dRow[DriverTypeAnalyzer.TechnologyDataColumnName] = TechnologyName;
                 // VXI-PnP drivers are not allowed to have any connection interfaces, so there's no need to do anything else.
@@ -287,7 +287,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                 {
                     FileInfo directIoAssemblyFile = new FileInfo(directIoPath);
                     if (!directIoAssemblyFile.Exists) { return; }
-                    DataRow dRow = ExtractStandardInfo(dataset, type, directIoAssemblyFile, TechnologyName, Services.ResourceKind.Driver.ToString());
+                    DataRow dRow = ExtractStandardInfo(dataset, type, directIoAssemblyFile, TechnologyName, Services.ResourceKind.DriverType.ToString());
                     AddColumn(dataset, DriverTypeAnalyzer.TechnologyDataColumnName, typeof(String));
                     dRow[DriverTypeAnalyzer.TechnologyDataColumnName] = TechnologyName;
                 }
@@ -364,7 +364,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                 {
                     FileInfo visaIoAssemblyFile = new FileInfo(visaIoPath);
                     if (!visaIoAssemblyFile.Exists) { return; }
-                    DataRow dRow = ExtractStandardInfo(dataset, type, visaIoAssemblyFile, TechnologyName, Services.ResourceKind.Driver.ToString());
+                    DataRow dRow = ExtractStandardInfo(dataset, type, visaIoAssemblyFile, TechnologyName, Services.ResourceKind.DriverType.ToString());
                     AddColumn(dataset, DriverTypeAnalyzer.TechnologyDataColumnName, typeof(String));
                     dRow[DriverTypeAnalyzer.TechnologyDataColumnName] = TechnologyName;
                 }
@@ -455,7 +455,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             public override void AnalyzeType(DataSet dataset, Type type, FileInfo asmFile)
             {
                 if (!IsJediDriver(type)) { return; }
-                DataRow dRow = ExtractStandardInfo(dataset, type, asmFile, TechnologyName, Services.ResourceKind.Driver.ToString());
+                DataRow dRow = ExtractStandardInfo(dataset, type, asmFile, TechnologyName, Services.ResourceKind.DriverType.ToString());
                 AddColumn(dataset, DriverTypeAnalyzer.TechnologyDataColumnName, typeof(String));
                 dRow[DriverTypeAnalyzer.TechnologyDataColumnName] = TechnologyName;
             }

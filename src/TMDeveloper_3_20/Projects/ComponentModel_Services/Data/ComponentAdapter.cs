@@ -451,10 +451,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 		{
 			add
 			{
-				DataAdapterChangedEventHandler goodValue;
+				DataAdapterChangedEventHandler goodValue, currentValue;
 				do
 				{
-					DataAdapterChangedEventHandler currentValue = am;
+					currentValue = am;
                     DataAdapterChangedEventHandler newValue = (DataAdapterChangedEventHandler)Delegate.Combine(currentValue, value);
 					goodValue = Interlocked.CompareExchange(ref am, newValue, currentValue);
 				} 
@@ -462,10 +462,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 			}
 			remove
 			{
-				DataAdapterChangedEventHandler goodValue;
+				DataAdapterChangedEventHandler goodValue, currentValue;
 				do
 				{
-					DataAdapterChangedEventHandler currentValue = am;
+					currentValue = am;
                     DataAdapterChangedEventHandler newValue = (DataAdapterChangedEventHandler)Delegate.Remove(currentValue, value);
 					goodValue = Interlocked.CompareExchange(ref am, newValue, currentValue);
 				} 
