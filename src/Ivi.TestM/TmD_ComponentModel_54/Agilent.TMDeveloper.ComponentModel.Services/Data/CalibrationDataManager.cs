@@ -11,6 +11,7 @@ using Agilent.TMDeveloper.ComponentModel.Services.Utility;
 
 using Agilent.TMFramework.ComponentModel;
 using Agilent.TMFramework.ComponentModel.Services;
+using Agilent.TMFramework.ComponentModel.Services.Station;
 using Agilent.TMFramework.ComponentModel.Services.Utility;
 using Agilent.TMFramework.ComponentModel.Utility;
 
@@ -160,6 +161,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             m_adapters = new DataAdapterCollection<CalibrationDataAdapter>(ServiceContainer);
             m_adapters.AdapterAdded += AdapterAdded;
             m_adapters.AdapterRemoved += AdapterRemoved;
+            m_adapters.Add(new CalibrationDataFileSystemAdapter(), "Default");
 
             if (ServiceContainer != null)
             {

@@ -1,0 +1,446 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Xml;
+
+using Agilent.TMDeveloper.ComponentModel.Data;
+using Agilent.TMDeveloper.ComponentModel.Exceptions;
+using Agilent.TMDeveloper.ComponentModel.Services.Utility;
+
+namespace Agilent.TMDeveloper.ComponentModel.Services.Data
+{
+    /// <summary>
+    /// A calibration data adapter that keeps each piece of calibration data in an XML file of a
+    /// folder, and moves invalidated data to another folder.
+    /// </summary>
+    /// <remarks>
+    /// <para>
+    /// Each file holds the data table with its schema; the data set around it records the data's
+    /// type, time stamp and unique identifier. The file is named by the unique identifier, which
+    /// is the data's key in this adapter.
+    /// </para>
+    /// </remarks>
+    [DesignerCategory("Code")]
+    public class CalibrationDataFileSystemAdapter : CalibrationDataAdapter
+    {
+        #region Nested Classes
+
+        private class CalibrationDataDirectoryNameConverter : AdapterDirectoryNameConverter
+        {
+            protected override string GetSuffix()
+            {
+                return CommonDirectories.SuffixCalibrationData;
+            }
+        }
+
+        private class InvalidatedDataDirectoryNameConverter : AdapterDirectoryNameConverter
+        {
+            protected override string GetSuffix()
+            {
+                return Path.Combine(CommonDirectories.SuffixCalibrationData, CommonDirectories.SuffixInvalidatedCalibrationData);
+            }
+        }
+
+        #endregion
+
+        #region Fields
+
+        private const string c_DataSetName = "CalibrationData";
+        private const string c_FileExtension = ".xml";
+        private const string c_TypeName = "TypeName";
+        private const string c_AssemblyName = "AssemblyName";
+        private const string c_CodeBase = "CodeBase";
+        private const string c_TimeStamp = "TimeStamp";
+        private const string c_UniqueIdentifier = "UniqueIdentifier";
+
+        private readonly object m_syncRoot = new object();
+        private string m_directory = CommonDirectories.DefaultCalibrationDataDirectory;
+        private string m_invalidatedDirectory = CommonDirectories.DefaultInvalidatedCalibrationDataDirectory;
+        private DataSet m_catalog;
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the folder holding the calibration data files.
+        /// </summary>
+        [Description("The folder holding the calibration data files; must be a valid folder name.")]
+        [DefaultValue(CommonDirectories.DefaultCalibrationDataDirectory)]
+        [RefreshProperties(RefreshProperties.All)]
+        [TypeConverter(typeof(CalibrationDataDirectoryNameConverter))]
+        public string CalibrationDataDirectory
+        {
+            get { return m_directory; }
+            set
+            {
+                string directory = CommonDirectories.CheckPath(value, false);
+                lock (m_syncRoot)
+                {
+                    if (m_directory != directory)
+                    {
+                        m_directory = directory;
+                        m_catalog = null;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the folder to which invalidated calibration data files are moved.
+        /// </summary>
+        [Description("The folder to which invalidated calibration data files are moved; must be a valid folder name.")]
+        [DefaultValue(CommonDirectories.DefaultInvalidatedCalibrationDataDirectory)]
+        [RefreshProperties(RefreshProperties.All)]
+        [TypeConverter(typeof(InvalidatedDataDirectoryNameConverter))]
+        public string InvalidatedCalibrationDataDirectory
+        {
+            get { return m_invalidatedDirectory; }
+            set { m_invalidatedDirectory = CommonDirectories.CheckPath(value, false); }
+        }
+
+        /// <summary>
+        /// Gets whether the catalog has to be built: it is built on the first refresh and kept up
+        /// to date by this adapter's changes afterwards.
+        /// </summary>
+        [Browsable(false)]
+        public override bool NeedsRefresh
+        {
+            get
+            {
+                lock (m_syncRoot)
+                {
+                    return m_catalog == null;
+                }
+            }
+        }
+
+        #endregion
+
+        #region CalibrationDataAdapter Members
+
+        /// <summary>
+        /// Returns the most recent stored calibration data that answer a request.
+        /// </summary>
+        /// <param name="requestor">The component asking for the data.</param>
+        /// <param name="request">The request, whose subject of calibration is an identifier.</param>
+        /// <returns>The calibration data.</returns>
+        public override object GetData(object requestor, CalibrationDataRequest request)
+        {
+            DataRow latest = null;
+            foreach (DataRow row in FindRows(request))
+            {
+                if (latest == null || (DateTime)row[c_TimeStamp] > (DateTime)latest[c_TimeStamp])
+                {
+                    latest = row;
+                }
+            }
+
+            if (latest == null)
+            {
+                throw new DataComponentNotFoundException(
+                    "Adapter " + AdapterName + " holds no calibration data for " + request + ".", request);
+            }
+
+            return GetDataByKey((string)latest[CalibrationDataManager.ColumnNames.AdapterKey], request.Type);
+        }
+
+        /// <summary>
+        /// Stores calibration data in a new file of the calibration data folder. The data get a
+        /// new unique identifier and the current time as time stamp.
+        /// </summary>
+        /// <param name="requestor">The component storing the data.</param>
+        /// <param name="calibrationData">The calibration data.</param>
+        /// <param name="flags">How to store the data.</param>
+        /// <returns>True if the data were stored, false if they are not <see cref="CalibrationData"/>.</returns>
+        public override bool SetData(object requestor, object calibrationData, StorageFlags flags)
+        {
+            CalibrationData calData = calibrationData as CalibrationData;
+            if (calData == null)
+            {
+                return false;
+            }
+
+            Guid uniqueIdentifier = Guid.NewGuid();
+            string key = uniqueIdentifier.ToString();
+            calData.ExtendedProperties[c_UniqueIdentifier] = key;
+
+            Type type = calData.GetType();
+            Hashtable information = new Hashtable();
+            information[c_TypeName] = type.FullName;
+            information[c_AssemblyName] = type.Assembly.FullName;
+            information[c_CodeBase] = type.Assembly.CodeBase;
+            information[c_TimeStamp] = XmlConvert.ToString(DateTime.Now, XmlDateTimeSerializationMode.RoundtripKind);
+            information[c_UniqueIdentifier] = key;
+
+            string file = GetFile(key);
+            TmDataFile.Write(file, c_DataSetName, calData, information);
+
+            Trace.WriteLineIf(TmTraceSwitch.DataSwitch.TraceInfo2,
+                new TmTraceEntry(requestor, TmTraceSwitch.DataSwitch, TmTraceLevel.Info2,
+                    "Calibration data stored in {0}.", file));
+
+            lock (m_syncRoot)
+            {
+                if (m_catalog != null)
+                {
+                    AddToCatalog(m_catalog.Tables[0], key, TmDataFile.Read(file));
+                }
+            }
+            OnCatalogChanged(EventArgs.Empty);
+            return true;
+        }
+
+        /// <summary>
+        /// Moves the files of the stored data that answer a request to the invalidated data folder.
+        /// </summary>
+        /// <param name="requestor">The component invalidating the data.</param>
+        /// <param name="request">The request.</param>
+        /// <param name="flags">The storage flags the invalidation is made for.</param>
+        public override void InvalidateData(object requestor, CalibrationDataRequest request, StorageFlags flags)
+        {
+            ArrayList keys = new ArrayList();
+            foreach (DataRow row in FindRows(request))
+            {
+                keys.Add(row[CalibrationDataManager.ColumnNames.AdapterKey]);
+            }
+
+            if (keys.Count == 0)
+            {
+                throw new DataComponentNotFoundException(
+                    "Adapter " + AdapterName + " holds no calibration data for " + request + ".", request);
+            }
+
+            foreach (string key in keys)
+            {
+                Invalidate(key);
+            }
+            OnCatalogChanged(EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Moves the file of calibration data stored or obtained through this adapter to the
+        /// invalidated data folder.
+        /// </summary>
+        /// <param name="requestor">The component invalidating the data.</param>
+        /// <param name="calibrationData">The calibration data.</param>
+        public override void InvalidateData(object requestor, object calibrationData)
+        {
+            CalibrationData calData = calibrationData as CalibrationData;
+            string key = (calData == null) ? null : calData.ExtendedProperties[c_UniqueIdentifier] as string;
+            if (key == null || !File.Exists(GetFile(key)))
+            {
+                throw new DataComponentNotFoundException(
+                    "Adapter " + AdapterName + " does not hold the calibration data " + calibrationData + ".", calibrationData);
+            }
+
+            InvalidateDataByKey(key);
+        }
+
+        /// <summary>
+        /// Loads the calibration data stored under a key, as their stored type.
+        /// </summary>
+        /// <param name="adapterDataKey">The key: the unique identifier of the data.</param>
+        /// <param name="calDataType">The type the data must be (or derive from).</param>
+        /// <returns>The calibration data.</returns>
+        public override object GetDataByKey(string adapterDataKey, Type calDataType)
+        {
+            string file = GetFile(adapterDataKey);
+            if (!File.Exists(file))
+            {
+                throw new DataComponentNotFoundException(
+                    "Adapter " + AdapterName + " holds no calibration data with the key " + adapterDataKey + ".", adapterDataKey);
+            }
+
+            DataSet stored = TmDataFile.Read(file);
+            Type type = TmDataFile.ResolveType(
+                stored.ExtendedProperties[c_TypeName] as string, stored.ExtendedProperties[c_AssemblyName] as string);
+            if (type == null)
+            {
+                type = calDataType;
+            }
+            if (type == null || (calDataType != null && !calDataType.IsAssignableFrom(type)))
+            {
+                throw new DataComponentSerializationException(
+                    "The calibration data " + adapterDataKey + " of type " + stored.ExtendedProperties[c_TypeName] +
+                    " cannot be loaded as " + calDataType + ".");
+            }
+
+            return TmDataFile.Load(stored, type);
+        }
+
+        /// <summary>
+        /// Moves the file of the calibration data stored under a key to the invalidated data folder.
+        /// </summary>
+        /// <param name="adapterDataKey">The key: the unique identifier of the data.</param>
+        public override void InvalidateDataByKey(string adapterDataKey)
+        {
+            if (!File.Exists(GetFile(adapterDataKey)))
+            {
+                throw new DataComponentNotFoundException(
+                    "Adapter " + AdapterName + " holds no calibration data with the key " + adapterDataKey + ".", adapterDataKey);
+            }
+
+            Invalidate(adapterDataKey);
+            OnCatalogChanged(EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Rebuilds the catalog from the files of the calibration data folder. Files that cannot
+        /// be read are left out.
+        /// </summary>
+        public override void Refresh()
+        {
+            DataSet catalog = CalibrationDataManager.CreateFormattedDataSet();
+            string directory = CommonDirectories.DecodeDirectoryName(m_directory);
+
+            if (Directory.Exists(directory))
+            {
+                foreach (string file in Directory.GetFiles(directory, "*" + c_FileExtension))
+                {
+                    try
+                    {
+                        AddToCatalog(catalog.Tables[0], Path.GetFileNameWithoutExtension(file), TmDataFile.Read(file));
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.WriteLineIf(TmTraceSwitch.DataSwitch.TraceWarning,
+                            new TmTraceEntry(this, TmTraceSwitch.DataSwitch, TmTraceLevel.Warning, ex,
+                                "Calibration data file {0} left out of the catalog.", file));
+                    }
+                }
+            }
+
+            lock (m_syncRoot)
+            {
+                m_catalog = catalog;
+            }
+        }
+
+        /// <summary>
+        /// Returns a copy of the catalog.
+        /// </summary>
+        /// <returns>The catalog, or null if it has not been built.</returns>
+        public override DataSet GetCatalog()
+        {
+            lock (m_syncRoot)
+            {
+                return (m_catalog == null) ? null : m_catalog.Copy();
+            }
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        private string GetFile(string key)
+        {
+            return Path.Combine(CommonDirectories.DecodeDirectoryName(m_directory), key + c_FileExtension);
+        }
+
+        private void AddToCatalog(DataTable catalog, string key, DataSet stored)
+        {
+            DataRow row = catalog.NewRow();
+            DataTable data = stored.Tables[0];
+            row[CalibrationDataManager.ColumnNames.SubjectOfCalibration] = data.ExtendedProperties["SubjectOfCalibration"];
+            row["Label"] = data.ExtendedProperties["Label"];
+            row[c_TimeStamp] = XmlConvert.ToDateTime((string)stored.ExtendedProperties[c_TimeStamp], XmlDateTimeSerializationMode.RoundtripKind);
+            row[CalibrationDataManager.ColumnNames.UniqueIdColumn] = new Guid((string)stored.ExtendedProperties[c_UniqueIdentifier]);
+            row[CalibrationDataManager.ColumnNames.TypeNameColumn] = stored.ExtendedProperties[c_TypeName];
+            row[CalibrationDataManager.ColumnNames.AssemblyNameColumn] = stored.ExtendedProperties[c_AssemblyName];
+            row[c_CodeBase] = stored.ExtendedProperties[c_CodeBase];
+            row[CalibrationDataManager.ColumnNames.Adapter] = AdapterName;
+            row[CalibrationDataManager.ColumnNames.AdapterKey] = key;
+            row[CalibrationDataManager.ColumnNames.ResourceKindColumn] = ResourceKind.CalibrationData.ToString();
+            catalog.Rows.Add(row);
+        }
+
+        /// <summary>
+        /// Finds the catalog rows of the data that answer a request (see <see cref="CalibrationDataRequest"/>),
+        /// building the catalog first if needed.
+        /// </summary>
+        private ArrayList FindRows(CalibrationDataRequest request)
+        {
+            if (NeedsRefresh)
+            {
+                Refresh();
+            }
+
+            string subjectOfCalibration = request.SubjectOfCalibration as string;
+            DateTime reference = (request.TimeStamp == DateTime.MinValue) ? DateTime.Now : request.TimeStamp;
+            ArrayList rows = new ArrayList();
+
+            lock (m_syncRoot)
+            {
+                foreach (DataRow row in m_catalog.Tables[0].Rows)
+                {
+                    if ((row[CalibrationDataManager.ColumnNames.SubjectOfCalibration] as string) != subjectOfCalibration ||
+                        (row["Label"] as string) != request.Label)
+                    {
+                        continue;
+                    }
+
+                    DateTime timeStamp = (DateTime)row[c_TimeStamp];
+                    if ((request.TimeStamp != DateTime.MinValue && timeStamp > request.TimeStamp) ||
+                        (request.Duration != TimeSpan.Zero && timeStamp < reference - request.Duration))
+                    {
+                        continue;
+                    }
+
+                    if (request.Type != null)
+                    {
+                        Type type = TmDataFile.ResolveType(
+                            row[CalibrationDataManager.ColumnNames.TypeNameColumn] as string,
+                            row[CalibrationDataManager.ColumnNames.AssemblyNameColumn] as string);
+                        if (type == null || !request.Type.IsAssignableFrom(type))
+                        {
+                            continue;
+                        }
+                    }
+
+                    rows.Add(row);
+                }
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// Moves the file stored under a key to the invalidated data folder and drops it from the catalog.
+        /// </summary>
+        private void Invalidate(string key)
+        {
+            string file = GetFile(key);
+            string invalidatedDirectory = CommonDirectories.DecodeDirectoryName(m_invalidatedDirectory);
+            try
+            {
+                if (!Directory.Exists(invalidatedDirectory))
+                {
+                    Directory.CreateDirectory(invalidatedDirectory);
+                }
+                File.Move(file, Path.Combine(invalidatedDirectory, Path.GetFileName(file)));
+            }
+            catch (Exception ex)
+            {
+                throw new DataComponentSerializationException(
+                    "Unable to move the calibration data file '" + file + "' to '" + invalidatedDirectory + "'.", ex);
+            }
+
+            lock (m_syncRoot)
+            {
+                if (m_catalog != null)
+                {
+                    DataRow row = m_catalog.Tables[0].Rows.Find(new object[] { AdapterName, key });
+                    if (row != null)
+                    {
+                        m_catalog.Tables[0].Rows.Remove(row);
+                    }
+                }
+            }
+        }
+
+        #endregion
+    }
+}
