@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Agilent.TMDeveloper.ComponentModel.Utility;
+using Agilent.TMFramework.ComponentModel.Services.Station;
 
 namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 {

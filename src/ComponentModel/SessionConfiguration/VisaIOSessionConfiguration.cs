@@ -42,7 +42,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
         /// </summary>
         public static string VisaIoAqn {
             get {
-                return "Agilent.TMDeveloper.ComponentModel.VisaIO, Agilent.TMDeveloper.ComponentModel.Common, Version=3.20.0.0, Culture=neutral, PublicKeyToken=66d10a1c8bddf6f9";
+                return typeof(VisaIO).AssemblyQualifiedName;
             }
         }
 

@@ -28,6 +28,46 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 			return true;
 		}
 
+		public override object CreateDriver(DriverSessionConfiguration sessionConfiguration, Type driverType, 
+			AssetInfo assetInfo, bool throwException)
+		{
+			Precondition.PreconditionArgumentsNotNull(new object[][]
+				{
+					new string [] {"sessionConfiguration", "driverType"},
+					new object [] {sessionConfiguration, driverType}
+				});
+
+			if (!this.IsDriverTypeSupported(driverType) || !(sessionConfiguration is JediDriverSessionConfiguration))
+			{
+				return InstrumentDriverFactory.HandleIncompatibleSessionConfigurationTypeError(sessionConfiguration, driverType, throwException);
+			}
+
+			JediDriverSessionConfiguration jediSessionConfig = (JediDriverSessionConfiguration) sessionConfiguration;
+
+			if (jediSessionConfig.VisaResourceName == null)
+			{
+				throw new ArgumentNullException("VisaResourceName", Resources.VisaResourceNameNull);
+			}
+
+			try
+			{
+				JediDriver driver = (JediDriver) Activator.CreateInstance(driverType);
+				VisaIO session = new VisaIO(jediSessionConfig.VisaResourceName.ResourceName, 
+					jediSessionConfig.LockedAtOpen, jediSessionConfig.OpenTimeout);
+				session.Timeout = jediSessionConfig.Timeout;
+				driver.Initialize(session);
+				return driver;
+			}
+			catch (VisaException v)
+			{
+				return InstrumentDriverFactory.HandleVisaError(sessionConfiguration, v, throwException);
+			}
+			catch (Exception e)
+			{
+				return InstrumentDriverFactory.HandleDriverInstantiationError(sessionConfiguration, e, throwException);
+			}
+		}
+
 		public override bool DisposeDriver(object driver)
 		{
 			if (driver == null)

@@ -15,7 +15,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services
 		/// <param name="args">
 		/// The method's argument list
 		/// </param>
-		public static void PreconditionArgumentsNotNull(object[][] args)
+		public static void PreconditionArgumentsNotNull(params object[][] args)
 		{
 			int nameCnt = args[0].Length;
 			int valCnt = args[1].Length;

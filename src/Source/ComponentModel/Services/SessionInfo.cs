@@ -5,6 +5,7 @@ using Agilent.TMDeveloper.ComponentModel.Exceptions;
 using Agilent.TMDeveloper.ComponentModel.Services;
 using Agilent.TMDeveloper.ComponentModel.Utility;
 using Agilent.TMDeveloper.ComponentModel.Services.Properties;
+using Agilent.TMDeveloper.ComponentModel.Services.Utility;
 
 namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 {

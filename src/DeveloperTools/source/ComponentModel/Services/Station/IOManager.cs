@@ -3,6 +3,7 @@ using System.ComponentModel.Design;
 using Agilent.TMDeveloper.ComponentModel.Exceptions;
 using Agilent.TMDeveloper.ComponentModel.Services.Properties;
 using Agilent.TMFramework.ComponentModel;
+using Agilent.TMFramework.ComponentModel.Services.Station;
 using Agilent.TMFramework.ComponentModel.Services.Utility;
 
 namespace Agilent.TMDeveloper.ComponentModel.Services.Station
