@@ -85,7 +85,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
 
 			public void Clear()
 			{
-				foreach (DictionaryEntry entry in m_categoryCollection)
+				foreach (DictionaryEntry entry in new Hashtable(m_categoryCollection))
 				{
 					((entry.Value)as Category).Clear();
 				}

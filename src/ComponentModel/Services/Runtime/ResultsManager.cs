@@ -1939,7 +1939,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
         /// <param name="filterType">Type to filter.</param>
         public void AddFilterType(string filterType)
         {
-            m_filterTypes.Add(filterType);
+            m_filterTypes.Add(System.Type.GetType(filterType, true));
         }
         
         

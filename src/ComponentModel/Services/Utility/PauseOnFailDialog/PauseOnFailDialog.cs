@@ -219,9 +219,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
         private void abortButton_Click(object sender, System.EventArgs e)
         {
             this.Text = m_realText;
+            m_valueSet = true;
             this.DialogResult = DialogResult.Abort;
 
-            m_valueSet = true;
             this.Close();
         }
 
@@ -233,9 +233,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
         private void retryButton_Click(object sender, System.EventArgs e)
         {
             this.Text = m_realText;
+            m_valueSet = true;
             this.DialogResult = DialogResult.Retry;
 
-            m_valueSet = true;
             this.Close();
         }
 
@@ -247,9 +247,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
         private void continueButton_Click(object sender, System.EventArgs e)
         {
             this.Text = m_realText;
+            m_valueSet = true;
             this.DialogResult = DialogResult.OK;
 
-            m_valueSet = true;
             this.Close();
         }
         /// <summary>

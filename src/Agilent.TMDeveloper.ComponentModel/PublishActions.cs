@@ -1,0 +1,21 @@
+using System;
+
+namespace Agilent.TMDeveloper.ComponentModel
+{
+	/// <summary>
+	/// What the results manager does with a results field besides recording it. A field without
+	/// actions (no flag set) is removed once published, unless an adapter stores it.
+	/// </summary>
+	[Flags]
+	public enum PublishActions
+	{
+		/// <summary>Kept in the results once published.</summary>
+		Results = 1,
+		/// <summary>Kept when its parent is cleared: it describes the start of the run.</summary>
+		Start = 2,
+		/// <summary>Published as soon as it is recorded, and kept.</summary>
+		Status = 4,
+		/// <summary>For the user interface only: not recorded from a component's properties.</summary>
+		UI = 8
+	}
+}

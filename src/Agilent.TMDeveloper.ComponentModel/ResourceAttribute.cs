@@ -1,0 +1,12 @@
+using System;
+
+namespace Agilent.TMDeveloper.ComponentModel
+{
+	/// <summary>
+	/// Component attribute for a member that names a resource. The results manager recognises it and leaves it out of the
+	/// attributes it records.
+	/// </summary>
+	public sealed class ResourceAttribute : Attribute
+	{
+	}
+}
