@@ -1027,7 +1027,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 				if (toolboxBitmapAttribute != null)
 				{
 					Image image = toolboxBitmapAttribute.GetImage(type);
-					result = nodeImageList.Images.Add(image, nodeImageList.TransparentColor);
+					if (image != null) result = nodeImageList.Images.Add(image, nodeImageList.TransparentColor);
 				}
 
 				m_imageTable.Add(qualifiedName, result);

@@ -12,7 +12,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility {
   using Agilent.TMDeveloper.ComponentModel.Data;
   using Agilent.TMDeveloper.ComponentModel.Services.Properties;
   using Agilent.TMDeveloper.ComponentModel.Services.Data;
-  using Agilent.TMDeveloper.ComponentModel.Services.Data.LibraryManager;
+  using static Agilent.TMDeveloper.ComponentModel.Services.Data.LibraryManager;
 
   #endregion
 

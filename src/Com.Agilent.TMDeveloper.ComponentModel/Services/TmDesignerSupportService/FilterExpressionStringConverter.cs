@@ -17,14 +17,14 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters {
                 Parse(ref stringVal, out hasNot, out hasLike);
 
                 try {
-                    Regex r = new Regex(stringVal,  RegexOptions.IgnoreCase);
+                    Regex r = new Regex(hasLike ? stringVal.Replace("*", ".*").Replace("?", ".") : stringVal,  RegexOptions.IgnoreCase);
                 }
                 catch(System.Exception error) {
                     throw new System.ArgumentException( string.Format("Unable to form a valid Regular Expression from the input value. \n{0}", error.Message), context.PropertyDescriptor.Name, error);
                 }
 
 
-                stringVal = string.Format("{0}{1}", 					hasNot ? "not " : "", stringVal);
+                stringVal = string.Format("{0}{1}{2}", 					hasNot ? "not " : "", hasLike ? "like " : "", stringVal);
 
                 return stringVal;
              

@@ -583,7 +583,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
    this.buttonImageList = new System.Windows.Forms.ImageList(this.components);
    this.nodeImageList = new System.Windows.Forms.ImageList(this.components);
    this.treeView = new System.Windows.Forms.TreeView();
-   this.busyManagerMonitor = new Agilent.TMDeveloper.ComponentModel.Services.BusyManagerMonitor(this.components);
+   this.busyManagerMonitor = new Agilent.TMDeveloper.ComponentModel.Services.Utility.BusyManagerMonitor(this.components);
    this.dualEvaluatorControl = new Agilent.TMDeveloper.ComponentModel.Services.Filters.DualEvaluatorControl();
    this.statusTextBox = new System.Windows.Forms.TextBox();
    this.separator = new System.Windows.Forms.ToolBarButton();
