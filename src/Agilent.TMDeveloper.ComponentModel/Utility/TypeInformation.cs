@@ -91,11 +91,15 @@ namespace Agilent.TMDeveloper.ComponentModel.Utility
 		}
 
 		/// <summary>
-		/// Gets the name of the type without its namespace.
+		/// Gets the name of the type without its namespace (and without its generic arguments).
 		/// </summary>
 		public string Name
 		{
-			get { return m_FullName.Substring(m_FullName.LastIndexOfAny(new char[] { '.', '+' }) + 1); }
+			get
+			{
+				string name = m_FullName.Split('[')[0];
+				return name.Substring(name.LastIndexOfAny(new char[] { '.', '+' }) + 1);
+			}
 		}
 
 		/// <summary>
@@ -105,7 +109,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Utility
 		{
 			get
 			{
-				string outerName = m_FullName.Split('+')[0];
+				string outerName = m_FullName.Split('[')[0].Split('+')[0];
 				int dot = outerName.LastIndexOf('.');
 				return dot < 0 ? string.Empty : outerName.Substring(0, dot);
 			}
@@ -178,7 +182,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Utility
 		/// <summary>
 		/// Describes the type that an assembly qualified name names.
 		/// </summary>
-		/// <param name="assemblyQualifiedName">"Ns.Type, Asm[, Version=..., Culture=..., PublicKeyToken=...]" or "Ns.Type".</param>
+		/// <param name="assemblyQualifiedName">"Ns.Type, Asm[, Version=..., Culture=..., PublicKeyToken=...]" or "Ns.Type",
+		/// optionally followed by ";" and the code base of the assembly (as the component catalog lists interfaces).</param>
 		/// <returns>The description; <see cref="Empty"/> for an empty name.</returns>
 		public static TypeInformation ParseType(string assemblyQualifiedName)
 		{
@@ -187,14 +192,33 @@ namespace Agilent.TMDeveloper.ComponentModel.Utility
 				return Empty;
 			}
 
-			int comma = assemblyQualifiedName.IndexOf(',');
+			string codeBase = string.Empty;
+			int semicolon = assemblyQualifiedName.IndexOf(';');
+			if (semicolon >= 0)
+			{
+				codeBase = assemblyQualifiedName.Substring(semicolon + 1).Trim();
+				assemblyQualifiedName = assemblyQualifiedName.Substring(0, semicolon);
+			}
+
+			// The assembly name follows the first comma outside the brackets of generic arguments.
+			int comma = -1;
+			int depth = 0;
+			for (int i = 0; i < assemblyQualifiedName.Length && comma < 0; i++)
+			{
+				char c = assemblyQualifiedName[i];
+				depth += c == '[' ? 1 : (c == ']' ? -1 : 0);
+				if (c == ',' && depth == 0)
+				{
+					comma = i;
+				}
+			}
 			if (comma < 0)
 			{
 				return new TypeInformation(assemblyQualifiedName.Trim(), string.Empty, string.Empty, string.Empty,
-					string.Empty, string.Empty);
+					string.Empty, codeBase);
 			}
 			return new TypeInformation(assemblyQualifiedName.Substring(0, comma).Trim(),
-				assemblyQualifiedName.Substring(comma + 1).Trim(), string.Empty);
+				assemblyQualifiedName.Substring(comma + 1).Trim(), codeBase);
 		}
 
 		/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace Agilent.TMFramework.ComponentModel.Services.Utility
 {
@@ -7,7 +6,7 @@ namespace Agilent.TMFramework.ComponentModel.Services.Utility
 	/// An ordered, named collection of adapters of one kind.
 	/// </summary>
 	/// <typeparam name="T">The kind of adapter the collection holds.</typeparam>
-	public class AdapterCollection<T> : AdapterCollection, IEnumerable<T>
+	public class AdapterCollection<T> : AdapterCollection
 		where T : ServiceAdapter
 	{
 		#region Nested Types
@@ -111,17 +110,6 @@ namespace Agilent.TMFramework.ComponentModel.Services.Utility
 		public void Add(T adapter, string name)
 		{
 			AddAdapter(adapter, name);
-		}
-
-		/// <summary>
-		/// Returns an enumerator over the adapters, in order.
-		/// </summary>
-		public new IEnumerator<T> GetEnumerator()
-		{
-			foreach (ServiceAdapter adapter in (AdapterCollection)this)
-			{
-				yield return (T)adapter;
-			}
 		}
 
 		/// <summary>
