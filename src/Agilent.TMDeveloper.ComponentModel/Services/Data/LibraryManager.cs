@@ -124,7 +124,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 		/// </summary>
 		protected static readonly string m_cacheColumnName = "Cache";
 
-		private readonly bool m_cacheData;
 		private DataSet m_listDataSet;
 
 		#endregion
@@ -134,21 +133,21 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 		/// <summary>
 		/// Creates a manager using the service container made by the base class.
 		/// </summary>
-		/// <param name="cacheData">True if the catalog keeps the loaded items in the cache column.</param>
+		/// <param name="cacheData">True if the catalog keeps the loaded items in the cache column, which the
+		/// manager's formatted DataSet then holds.</param>
 		protected LibraryManager(bool cacheData)
 		{
-			m_cacheData = cacheData;
 		}
 
 		/// <summary>
 		/// Creates a manager using the given service container.
 		/// </summary>
-		/// <param name="cacheData">True if the catalog keeps the loaded items in the cache column.</param>
+		/// <param name="cacheData">True if the catalog keeps the loaded items in the cache column, which the
+		/// manager's formatted DataSet then holds.</param>
 		/// <param name="serviceContainer">The service container the manager registers itself with.</param>
 		protected LibraryManager(bool cacheData, IServiceContainer serviceContainer)
 			: base(serviceContainer)
 		{
-			m_cacheData = cacheData;
 		}
 
 		#endregion
@@ -166,17 +165,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
 		/// <summary>
 		/// Gets or sets the DataSet holding the catalog; its first table is the catalog's list.
-		/// A caching manager's list gets the cache column if it has none.
 		/// </summary>
 		protected DataSet ListDataSet
 		{
 			get { return m_listDataSet; }
-			set
-			{
-				m_listDataSet = value;
-				if (m_cacheData && !ListDataTable.Columns.Contains(m_cacheColumnName))
-					ListDataTable.Columns.Add(CreateColumn(m_cacheColumnName, typeof(object)));
-			}
+			set { m_listDataSet = value; }
 		}
 
 		/// <summary>

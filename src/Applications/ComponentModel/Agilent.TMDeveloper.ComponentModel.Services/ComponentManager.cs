@@ -550,7 +550,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 		public void Refresh()
 		{
 			ClearErrors();
-			Refresh(true);
+			Refresh(false);
 		}
 
 		/// <summary>

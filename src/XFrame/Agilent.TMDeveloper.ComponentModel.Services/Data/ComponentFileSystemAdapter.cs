@@ -29,6 +29,14 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         private List<FileSystemWatcher> m_watchers = new List<FileSystemWatcher>();
 
         /// <summary>
+        /// Creates the adapter; it watches the default component folder.
+        /// </summary>
+        public ComponentFileSystemAdapter()
+        {
+            SubscribeFilesystemNotification();
+        }
+
+        /// <summary>
         /// True if a fs watcher event has happened since the last refresh
         /// </summary>
         public override bool NeedsRefresh
@@ -240,8 +248,17 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         private void SubscribeFilesystemNotification()
         {
             UnsubscribeFilesystemNotification();
-            foreach (string directory in m_directories)
+            foreach (string name in m_directories)
             {
+                string directory;
+                try
+                {
+                    directory = Utility.CommonDirectories.DecodeDirectoryName(name);
+                }
+                catch (IOException)
+                {
+                    continue;
+                }
                 if (Directory.Exists(directory))
                 {
                     try
@@ -307,7 +324,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                             OnDataChanged(DataAdapterChangeType.Create, GetList(new FileInfo(e.FullPath)), null);
                             break;
                         case WatcherChangeTypes.Deleted:
-                            string deleted_assembly_codebase = "CodeBase='file:///" + e.FullPath + "'";
+                            string deleted_assembly_codebase = "CodeBase='file:///" + e.FullPath.TrimStart('/') + "'";
                             deleted_assembly_codebase = deleted_assembly_codebase.Replace("\\", "/");
                             OnDataChanged(DataAdapterChangeType.Delete, null, deleted_assembly_codebase);
                             break;

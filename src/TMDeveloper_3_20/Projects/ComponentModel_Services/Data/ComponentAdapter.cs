@@ -82,7 +82,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 				lock (this)
 				{
 					Type t = typeof(Loader);
-					m_AppDomain = AppDomain.CreateDomain(appDomainName);
+					m_AppDomain = AppDomain.CreateDomain(appDomainName, null, AppDomain.CurrentDomain.SetupInformation);
 					m_Loader = (ComponentAdapter.Loader)m_AppDomain.CreateInstanceAndUnwrap(t.Assembly.FullName, t.FullName);
 					ResultsManager resultsMgr = (ResultsManager) this.GetService(typeof(ResultsManager));
 					if (resultsMgr != null)
