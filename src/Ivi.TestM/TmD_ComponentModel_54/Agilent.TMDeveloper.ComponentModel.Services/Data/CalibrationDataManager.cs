@@ -1041,7 +1041,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                         }
                     }
                 }
-                return String.Join(@";", SoCCollection);
+                return String.Join(@";", SoCCollection, 0, i);
             }
 
             if (subjectOfCalibration is AssetDescriptor)

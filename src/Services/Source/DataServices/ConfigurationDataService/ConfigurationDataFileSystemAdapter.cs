@@ -166,6 +166,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
             RecurseListData(nodeStack, thisNode.FirstChild, dataList);
 
+            foreach (string key in new ArrayList(dataList.Keys))
+                if (!String.IsNullOrEmpty(sectionName) && !key.StartsWith(sectionName + "/"))
+                    dataList.Remove(key);
+
             return dataList;
         }
 
@@ -1015,7 +1019,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                                 TmTraceLevel.Info3,
                                 "Validating against the schema."));
 
-                        vr = new XmlValidatingReader(new XmlTextReader(GetPath()));
+                        vr = new XmlValidatingReader(new XmlTextReader(File.OpenRead(GetPath())));
                     }
                     catch (Exception e)
                     {
@@ -1029,12 +1033,14 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                     vr.Schemas.Add(m_schemaUrn, schema);
                     vr.ValidationEventHandler += new ValidationEventHandler(reader_ValidationEventHandler);
                     vr.ValidationType = ValidationType.Schema;
-                    vr.XmlResolver = null;
+                    vr.XmlResolver = new System.Xml.Resolvers.XmlPreloadedResolver(System.Xml.Resolvers.XmlKnownDtds.None);
 
                     try
                     {
                         while (vr.Read()) ;
                         tempDoc.Load(GetPath());
+                        foreach (XmlNode comment in tempDoc.SelectNodes("//comment()").Cast<XmlNode>().ToList())
+                            comment.ParentNode.RemoveChild(comment);
                     }
                     catch (System.Xml.Schema.XmlSchemaException)
                     {
