@@ -26,12 +26,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 		}
 
 		/// <exclude/>
-		public override bool GetPropertiesSupported(ITypeDescriptorContext context)
-		{
-			return true;
-		}
-
-		/// <exclude/>
 		public override bool GetCreateInstanceSupported(ITypeDescriptorContext context)
 		{
 			return true;

@@ -1948,7 +1948,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 			}
 			foreach (AssetDescriptor desc in m_AssetDescriptorContainer.Components)
 			{
-				if (desc.Site != null && desc.Site.Name != null && desc.Site.Name.EndsWith(keySuffix) && expectedType.IsInterface && expectedType.IsInstanceOfType(desc))
+				if (desc.Site != null && desc.Site.Name != null && desc.Site.Name.EndsWith(keySuffix) && expectedType.IsInstanceOfType(desc))
 				{
 					return desc;
 				}

@@ -378,7 +378,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station {
 
         private int GetMax(string baseName, string fullName, int max) {
             string digString = EndDigitString(fullName);
-            if (fullName.Equals(baseName + digString)) {
+            if (digString.Length > 0 && fullName.Equals(baseName + digString)) {
                 var converter = TypeDescriptor.GetConverter(typeof (Int32));
                 max = Math.Max(max, (Int32) converter.ConvertFromInvariantString(digString));
             }
