@@ -33,7 +33,7 @@ namespace Agilent.TMDeveloper.ComponentModel
 		{
 			m_IO.Timeout = timeout;
 			m_IO.Write(string.Format(CultureInfo.InvariantCulture, cmd, args));
-			T result = ConvertFromInvariantString<T>(ReadResponse());
+			T result = ConvertFromInvariantString<T>(m_IO.Read());
 			if (m_Recorder != null)
 			{
 				m_Recorder.RecordQuery(m_AcquisitionName, cmd, args, timeout, result);
@@ -60,18 +60,12 @@ namespace Agilent.TMDeveloper.ComponentModel
 		public override T Read<T>(int timeout)
 		{
 			m_IO.Timeout = timeout;
-			T result = ConvertFromInvariantString<T>(ReadResponse());
+			T result = ConvertFromInvariantString<T>(m_IO.Read());
 			if (m_Recorder != null)
 			{
 				m_Recorder.RecordRead(m_AcquisitionName, result);
 			}
 			return result;
-		}
-
-		private string ReadResponse()
-		{
-			// an instrument ends its response with the termination character
-			return m_IO.Read().TrimEnd('\n', '\r');
 		}
 	}
 }

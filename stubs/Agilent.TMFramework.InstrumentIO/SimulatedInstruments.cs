@@ -4,7 +4,7 @@
 //     <VISA resource name>=<the answer the instrument gives to *IDN?>
 // for example
 //     GPIB0::7::INSTR=Agilent Technologies,34401A,MY41012345,11-5-2
-// Blank lines and lines starting with '#' are skipped. Without the variable (or the file) no instrument is present.
+// Lines without '=' are skipped. Without the variable (or the file) no instrument is present.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,7 +36,7 @@ namespace Agilent.TMFramework.InstrumentIO
 			{
 				string text = line.Trim();
 				int separator = text.IndexOf('=');
-				if (text.StartsWith("#") || separator <= 0)
+				if (separator <= 0)
 				{
 					continue;
 				}

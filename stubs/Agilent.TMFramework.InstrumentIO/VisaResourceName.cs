@@ -1,6 +1,6 @@
 // Stands in for Agilent.TMFramework.InstrumentIO.VisaResourceName of the Agilent T&M Toolkit (VISA I/O), which no
-// package serves: the name of a VISA resource, e.g. "GPIB0::7::INSTR". ExpressionManager names this type to find the
-// VISA I/O assembly and give it to the expression compiler as a reference.
+// package serves. ExpressionManager names only this type, to find the VISA I/O assembly and give it to the expression
+// compiler as a reference; no file uses its members, so none is given.
 namespace Agilent.TMFramework.InstrumentIO
 {
 	/// <summary>
@@ -8,23 +8,5 @@ namespace Agilent.TMFramework.InstrumentIO
 	/// </summary>
 	public class VisaResourceName
 	{
-		private readonly string m_Name;
-
-		/// <summary>
-		/// Initializes a new instance of the VisaResourceName class.
-		/// </summary>
-		/// <param name="name">The VISA resource name, e.g. "GPIB0::7::INSTR".</param>
-		public VisaResourceName(string name)
-		{
-			m_Name = name;
-		}
-
-		/// <summary>
-		/// Returns the VISA resource name.
-		/// </summary>
-		public override string ToString()
-		{
-			return m_Name;
-		}
 	}
 }

@@ -17,6 +17,7 @@ internal class VisaIODriverFactory : InstrumentDriverFactory
 	VisaIOSessionConfiguration m_dioSession;
 	int m_openTimeout = 200;
 	VisaIO m_driverMta;
+	Exception m_driverMtaException;
 	bool m_locked = false;
 
     private bool m_UseMultiThreadedApartment = false;
@@ -118,6 +119,8 @@ internal class VisaIODriverFactory : InstrumentDriverFactory
                 thread.ApartmentState = ApartmentState.MTA;
                 thread.Start();
                 thread.Join();
+                if (m_driverMtaException != null)
+                    throw m_driverMtaException;
                 instrument = m_driverMta;
             }
             else
@@ -166,8 +169,16 @@ internal class VisaIODriverFactory : InstrumentDriverFactory
 	private void CreateDriver()
 	{
 		m_driverMta = null;
+		m_driverMtaException = null;
+		try
+		{
 		m_driverMta = new VisaIO( m_dioSession.VisaResourceName.ResourceName
 			,m_locked,m_openTimeout);
+		}
+		catch (Exception e)
+		{
+			m_driverMtaException = e;
+		}
     
 	}
 

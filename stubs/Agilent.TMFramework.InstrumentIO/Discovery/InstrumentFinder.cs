@@ -1,9 +1,9 @@
 // Stands in for Agilent.TMFramework.InstrumentIO.Discovery.InstrumentFinder of the Agilent T&M Toolkit, which no
 // package serves: finds the VISA resources present in the system that match a VISA search expression (viFindRsrc).
-// Here the resources present are the simulated instruments (see SimulatedInstruments.cs). The search expression
-// follows VISA: '?' matches any one character, '*' zero or more and '+' one or more of the preceding character or
-// group, [list] and [^list] a character of (not of) the list, '|' alternatives, '(' ')' groups, '\' escapes the next
-// character; the match covers the whole name and ignores case. E.g. "?*INSTR", "GPIB?*INSTR".
+// Here the resources present are the simulated instruments (see SimulatedInstruments.cs). Of the VISA search
+// expression the parts that the Equipment Explorer's expressions use are followed: '?' matches any one character,
+// '*' zero or more of the preceding character, [list] one character of the list (e.g. [0-9]); the match covers the
+// whole name and ignores case. E.g. "?*INSTR", "GPIB[0-9]*::?*INSTR".
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -16,8 +16,6 @@ namespace Agilent.TMFramework.InstrumentIO.Discovery
 	/// </summary>
 	public class InstrumentFinder : IDisposable
 	{
-		private List<KeyValuePair<string, string>> m_Instruments = SimulatedInstruments.Load();
-
 		/// <summary>
 		/// Finds the resources whose names match the VISA search expression.
 		/// </summary>
@@ -25,13 +23,9 @@ namespace Agilent.TMFramework.InstrumentIO.Discovery
 		/// <returns>The names of the matching resources; empty when none matches.</returns>
 		public string[] FindResources(string expression)
 		{
-			if (m_Instruments == null)
-			{
-				throw new ObjectDisposedException("InstrumentFinder");
-			}
 			Regex regex = new Regex(ToRegularExpression(expression), RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 			List<string> found = new List<string>();
-			foreach (KeyValuePair<string, string> instrument in m_Instruments)
+			foreach (KeyValuePair<string, string> instrument in SimulatedInstruments.Load())
 			{
 				if (regex.IsMatch(instrument.Key))
 				{
@@ -42,41 +36,27 @@ namespace Agilent.TMFramework.InstrumentIO.Discovery
 		}
 
 		/// <summary>
-		/// Releases the finder.
+		/// Releases the finder. The simulated VISA layer holds nothing to release.
 		/// </summary>
 		public void Dispose()
 		{
-			m_Instruments = null;
 		}
 
 		private static string ToRegularExpression(string expression)
 		{
 			StringBuilder pattern = new StringBuilder("^");
 			bool inList = false;
-			for (int i = 0; i < expression.Length; i++)
+			foreach (char c in expression)
 			{
-				char c = expression[i];
-				if (c == '\\' && i + 1 < expression.Length)
+				if (inList || c == '*' || c == '[')
 				{
-					pattern.Append(Regex.Escape(expression[++i].ToString()));
-				}
-				else if (inList)
-				{
-					pattern.Append(c == ']' || c == '^' || c == '-' ? c.ToString() : Regex.Escape(c.ToString()));
-					inList = c != ']';
-				}
-				else if (c == '?')
-				{
-					pattern.Append('.');
-				}
-				else if (c == '*' || c == '+' || c == '|' || c == '(' || c == ')' || c == '[')
-				{
+					// a list such as [0-9] reads the same in both syntaxes
 					pattern.Append(c);
-					inList = c == '[';
+					inList = (inList || c == '[') && c != ']';
 				}
 				else
 				{
-					pattern.Append(Regex.Escape(c.ToString()));
+					pattern.Append(c == '?' ? "." : Regex.Escape(c.ToString()));
 				}
 			}
 			return pattern.Append('$').ToString();

@@ -90,7 +90,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 		{
 			get
 			{ 
-				return typeof(Agilent.TMFramework.InstrumentIO.DirectIO).AssemblyQualifiedName;
+				return "Agilent.TMFramework.InstrumentIO.DirectIO, Agilent.TMFramework.InstrumentIO, Version=2.1.8910.0, Culture=neutral, PublicKeyToken=7a01cdb2a9131f73";
 			}
 		}
 

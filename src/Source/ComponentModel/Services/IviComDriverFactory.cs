@@ -14,6 +14,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 	{
 		private object m_driverMta = null;
 
+		private Exception m_driverMtaException = null;
+
 		private System.Type m_driverType = null;
 
 		private bool m_UseMultiThreadedApartment = false;
@@ -85,6 +87,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 					thrMta.ApartmentState = ApartmentState.MTA;
 					thrMta.Start();
 					thrMta.Join();
+					if (m_driverMtaException != null)
+						throw m_driverMtaException;
 					driver = m_driverMta;
 				}
 				else
@@ -226,7 +230,15 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 		private void CreateDriver()
 		{
 			m_driverMta = null;
+			m_driverMtaException = null;
+			try
+			{
 			m_driverMta = Activator.CreateInstance(m_driverType);
+			}
+			catch (Exception e)
+			{
+				m_driverMtaException = e;
+			}
 		}
 
 	}

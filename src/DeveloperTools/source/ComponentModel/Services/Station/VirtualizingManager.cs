@@ -239,7 +239,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services
                         cmd.NeedsReturnValue = false;
                         m_commandList.Add(cmd);
                         SetResult(recordedCommand.ReturnValue);
-                        m_commandPointer = m_commandRecording.IndexOf(recordedCommand);
+                        m_commandPointer = m_commandRecording.IndexOf(recordedCommand) + 1;
                         return;
                     }
                     catch (System.InvalidOperationException) { } //locate no match, get out
