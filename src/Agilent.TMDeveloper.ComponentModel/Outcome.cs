@@ -10,8 +10,6 @@ namespace Agilent.TMDeveloper.ComponentModel
 		/// <summary>Passed.</summary>
 		Pass,
 		/// <summary>Failed.</summary>
-		Fail,
-		/// <summary>Could not be judged because of an error.</summary>
-		Error
+		Fail
 	}
 }

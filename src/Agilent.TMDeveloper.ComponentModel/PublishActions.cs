@@ -1,12 +1,9 @@
-using System;
-
 namespace Agilent.TMDeveloper.ComponentModel
 {
 	/// <summary>
-	/// What the results manager does with a results field besides recording it. A field without
-	/// actions (no flag set) is removed once published, unless an adapter stores it.
+	/// What the results manager does with a results field besides recording it. A field without an
+	/// action (none recorded) is removed once published, unless an adapter stores it.
 	/// </summary>
-	[Flags]
 	public enum PublishActions
 	{
 		/// <summary>Kept in the results once published.</summary>

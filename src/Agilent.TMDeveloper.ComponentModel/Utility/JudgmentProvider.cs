@@ -5,9 +5,8 @@ using Agilent.TMFramework.ComponentModel.Services.Utility;
 namespace Agilent.TMDeveloper.ComponentModel.Utility
 {
 	/// <summary>
-	/// The base of the judgment service (<see cref="IJudgmentService"/>): a service component that registers
-	/// itself in its container when it is created; a derived manager adds its own registrations in
-	/// <see cref="Initialize"/>.
+	/// The base of the judgment service (<see cref="IJudgmentService"/>): a service component that calls
+	/// <see cref="Initialize"/> when it is created, where a derived manager registers itself in its container.
 	/// </summary>
 	public class JudgmentProvider : TmServiceComponent, IJudgmentService
 	{
@@ -34,14 +33,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Utility
 		#region Protected Methods
 
 		/// <summary>
-		/// Registers the provider in its service container.
+		/// Completes the creation of the provider; the provider itself needs nothing more.
 		/// </summary>
 		protected virtual void Initialize()
 		{
-			if (ServiceContainer != null)
-			{
-				ServiceContainer.AddService(typeof(JudgmentProvider), this);
-			}
 		}
 
 		#endregion

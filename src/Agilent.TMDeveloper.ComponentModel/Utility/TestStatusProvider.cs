@@ -11,28 +11,18 @@ namespace Agilent.TMDeveloper.ComponentModel.Utility
 		#region Nested Types
 
 		/// <summary>
-		/// A status and the object that set it.
+		/// A status.
 		/// </summary>
 		public class Status
 		{
-			private readonly object m_caller;
 			private readonly Outcome m_outcome;
 
 			/// <summary>
-			/// A status set by a caller.
+			/// A status of the given outcome.
 			/// </summary>
-			public Status(object caller, Outcome outcome)
+			public Status(Outcome outcome)
 			{
-				m_caller = caller;
 				m_outcome = outcome;
-			}
-
-			/// <summary>
-			/// The object that set the status.
-			/// </summary>
-			public object Caller
-			{
-				get { return m_caller; }
 			}
 
 			/// <summary>
@@ -116,7 +106,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Utility
 		{
 			lock (m_statuses)
 			{
-				m_statuses[testStatusKey] = new Status(caller, status);
+				m_statuses[testStatusKey] = new Status(status);
 			}
 			OnTestStatusChanged(testStatusKey, status);
 		}

@@ -1367,7 +1367,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                     }
                     if (path.StartsWith(m_currentFieldPath + LocatorManipulator.LocatorSeparator))
                     {
-                        if (m_currentFieldPath.Length > 1)
+                        if (m_currentFieldPath.Length > 0)
                         {
                             path = path.Remove(0, m_currentFieldPath.Length + 1);
                             originalFieldPath = m_currentFieldPath;
@@ -2067,7 +2067,14 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                 }
                 else if (obj is LogTraceListenerRegistrar)
                 {
-                    ((LogTraceListenerRegistrar) obj).Unregister();
+                    try
+                    {
+                        ((LogTraceListenerRegistrar) obj).Unregister();
+                    }
+                    catch (AppDomainUnloadedException)
+                    {
+                        // the domain (e.g. a component adapter's loader domain) is gone, and its listener with it
+                    }
                 }
             }
         }

@@ -298,7 +298,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
                 if (attribs != null)
                 {
                     TmComponentCategoryAttribute tcca = attribs[typeof(TmComponentCategoryAttribute)] as TmComponentCategoryAttribute;
-                    name = tcca.Category;
+                    name = tcca != null ? tcca.Category : name;
                 }
             }
 

@@ -227,8 +227,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
         /// <param name="resultsField">Result field that has just been published.</param>
         public override void ResultsPublished(ResultsManager resultsManager, string resultsFieldPath, ResultField resultsField)
         {
+            this.StoreItems = false;
             if (resultsField["Outcome"] != null
-                && resultsField["Outcome"].Value.ToString() != "Pass")
+                && Convert.ToString(resultsField["Outcome"].Value) != "Pass")
             {
                 this.StoreItems = true;
             }

@@ -205,6 +205,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
             public TimedDialog(object dialog, int dueTime)
             {
                 m_dialog = dialog;
+                if (dialog is Form) (dialog as Form).FormClosed += delegate { DialogDeactivated = true; };
 
                 StartTimer(dueTime);
             }

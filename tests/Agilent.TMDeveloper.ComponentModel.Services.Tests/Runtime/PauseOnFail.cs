@@ -1,0 +1,153 @@
+using System;
+using System.Windows.Forms;
+using Agilent.TMDeveloper.ComponentModel.Services.Data;
+using Agilent.TMDeveloper.ComponentModel.Services.Runtime;
+using Agilent.TMDeveloper.ComponentModel.Services.Utility;
+using Agilent.TMFramework.ComponentModel.Exceptions;
+using Xunit;
+
+namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
+{
+	/// <summary>
+	/// Job: on a failure or an error the test status service asks the user (or its policies) whether to retry,
+	/// continue or abort, describing the failure from the results.
+	/// </summary>
+	public class PauseOnFail
+	{
+		private static readonly string NL = Environment.NewLine;
+
+		/// <summary>Checks the outcome the way the test executive does: null when the run is aborted.</summary>
+		private static bool? Check(Func<bool> check)
+		{
+			try
+			{
+				return check();
+			}
+			catch (AbortedException)
+			{
+				return null;
+			}
+		}
+
+		[Theory]
+		[InlineData("retryButton", true)]
+		[InlineData("continueButton", false)]
+		[InlineData("abortButton", null)]
+		public void CheckOnFailShowsTheFailureOfTheOpenTestAndReturnsTheChoice(string button, bool? retry)
+		{
+			using (RuntimeHost host = new RuntimeHost())
+			{
+				IResultsService results = host.Get<IResultsService>();
+				string description = null;
+				host.WhenShown<PauseOnFailDialog>(dialog =>
+				{
+					description = RuntimeHost.Find<TextBox>(dialog, "failLabel").Text;
+					RuntimeHost.Find<Button>(dialog, button).PerformClick();
+				});
+				results.Open(host.Test, "Test1", "Test", null);
+				results.AddValue(host.Test, "Power", 3.5, "dBm");
+				results.AddValue(host.Test, "Outcome", Outcome.Fail, new Attribute[0]);
+
+				Assert.Equal(retry, Check(() => host.Get<ITestStatusService>().CheckOnFail(host.Test)));
+				Assert.Equal("Test Failure :" + NL + "\tPower = 3.5 dBm" + NL + "\tOutcome = Fail", description);
+			}
+		}
+
+		[Fact]
+		public void AFailedFieldIsKeptForItsDescriptionOnceItIsPublishedAndAPassedOneIsNot()
+		{
+			using (RuntimeHost host = new RuntimeHost())
+			{
+				IResultsService results = host.Get<IResultsService>();
+				ITestStatusService status = host.Get<ITestStatusService>();
+				ResultsManager manager = host.Get<ResultsManager>();
+				string description = null;
+				bool retryEnabled = true;
+				host.WhenShown<PauseOnFailDialog>(dialog =>
+				{
+					description = RuntimeHost.Find<TextBox>(dialog, "failLabel").Text;
+					retryEnabled = RuntimeHost.Find<Button>(dialog, "retryButton").Enabled;
+					RuntimeHost.Find<Button>(dialog, "continueButton").PerformClick();
+				});
+				results.Open("/", "Test1", "Test", null);
+				results.AddValue("/Test1", "Outcome", Outcome.Fail, new Attribute[0]);
+				results.Publish("/Test1");
+				Assert.False(status.CheckOnFail(host.Test, "/Test1", false));
+				Assert.Equal("Test Failure :" + NL + "\tOutcome = Fail", description);
+				Assert.False(retryEnabled);
+
+				results.Open("/", "Test2", "Test", null);
+				results.AddValue("/Test2", "Outcome", Outcome.Pass, new Attribute[0]);
+				results.Publish("/Test2");
+				results.Open("/", "Test3", "Test", null);
+				results.AddValue("/Test3", "Outcome", null, new Attribute[0]);
+				results.Publish("/Test3");
+
+				Assert.Null(manager.GetValue("/Test2/Outcome"));
+				Assert.Equal(string.Empty, manager.GetValue("/Test3/Outcome"));
+			}
+		}
+
+		[Fact]
+		public void ThePromptIsSkippedForAComponentTheUserExemptedAndWhenDeactivated()
+		{
+			using (RuntimeHost host = new RuntimeHost())
+			{
+				ITestStatusService status = host.Get<ITestStatusService>();
+				TestStatusManager manager = host.Get<TestStatusManager>();
+				manager.RetryOnFailure = true;
+				int shown = 0;
+				host.WhenShown<PauseOnFailDialog>(dialog =>
+				{
+					shown++;
+					RuntimeHost.Find<CheckBox>(dialog, "checkBox1").Checked = true;
+					RuntimeHost.Find<Button>(dialog, "continueButton").PerformClick();
+				});
+
+				Assert.False(status.CheckOnFail(host.Test, "Power too low", true));
+				Assert.True(status.CheckOnFail(host.Test, "Power too low", true));
+				manager.ClearAllIgnoreResponses();
+				manager.PauseOnFailActivation = PauseOnFailActivation.None;
+				Assert.True(status.CheckOnFail(host.Test, "Power too low", true));
+				Assert.Equal(1, shown);
+			}
+		}
+
+		[Theory]
+		[InlineData(PauseOnFailActions.Retry, true)]
+		[InlineData(PauseOnFailActions.Continue, false)]
+		[InlineData(PauseOnFailActions.Abort, null)]
+		public void WithoutThePromptTheDefaultActionPolicyDecides(PauseOnFailActions action, bool? retry)
+		{
+			using (RuntimeHost host = new RuntimeHost())
+			{
+				ConfigurationDataManager policies = host.Get<ConfigurationDataManager>();
+				policies.SetData(null, "PauseOnFail.Action", false);
+				policies.SetData(null, "PauseOnFail.DefaultAction", action);
+				host.WhenShown<Form>(dialog => dialog.Close());
+
+				Assert.Equal(retry, Check(() => host.Get<ITestStatusService>().CheckOnFail(host.Test, "Power too low", true)));
+			}
+		}
+
+		[Theory]
+		[InlineData("retryButton", true)]
+		[InlineData("ignoreButton", false)]
+		[InlineData("abortButton", null)]
+		public void CheckOnErrorShowsTheErrorAndReturnsTheChoice(string button, bool? retry)
+		{
+			using (RuntimeHost host = new RuntimeHost("<UIManager><DetailedErrorDialog>true</DetailedErrorDialog></UIManager>"))
+			{
+				string message = null;
+				host.WhenShown<ExceptionDialog>(dialog =>
+				{
+					message = RuntimeHost.Find<Label>(dialog, "messageLabel").Text + "|" + RuntimeHost.Find<TextBox>(dialog, "detailsTextBox").Text;
+					RuntimeHost.Find<Button>(dialog, button).PerformClick();
+				});
+
+				Assert.Equal(retry, Check(() => host.Get<ITestStatusService>().CheckOnError(host.Test, new TimeoutException("No answer"), true)));
+				Assert.StartsWith("No answer|System.TimeoutException: No answer", message);
+			}
+		}
+	}
+}
