@@ -6,24 +6,20 @@ using Agilent.TMDeveloper.ComponentModel.Services.Utility;
 namespace Agilent.TMDeveloper.ComponentModel.Options
 {
 	/// <summary>
-	/// The options of the T&amp;M log: the level of trace output of every trace switch. With a designer support
-	/// service, the level chosen is kept in its settings and offered the next time.
+	/// The options of the T&amp;M log: the level of trace output of every trace switch.
 	/// </summary>
 	public class LoggingOptions : Form
 	{
 		#region Fields
-		private const string m_traceLevelSetting = "LoggingOptions.TraceLevel";
-		private readonly TmDesignerSupportService m_designerService;
 		private readonly ComboBox m_levelComboBox = new ComboBox();
 		#endregion
 
 		/// <summary>
-		/// Creates the dialog; the designer support service may be null.
+		/// Creates the dialog, offering the level of the system switch. The log control hands in the designer
+		/// support service (or null); the options need nothing from it.
 		/// </summary>
 		public LoggingOptions(TmDesignerSupportService designerService)
 		{
-			m_designerService = designerService;
-
 			Label levelLabel = new Label();
 			levelLabel.Text = "Trace level of all switches:";
 			levelLabel.AutoSize = true;
@@ -33,8 +29,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Options
 			m_levelComboBox.Items.AddRange(Enum.GetNames(typeof(TmTraceLevel)));
 			m_levelComboBox.Location = new Point(170, 12);
 			m_levelComboBox.Width = 120;
-			object setting = m_designerService == null ? null : m_designerService.Settings[m_traceLevelSetting];
-			m_levelComboBox.SelectedItem = setting != null ? (string)setting : TmTraceSwitch.SystemSwitch.Level.ToString();
+			m_levelComboBox.SelectedItem = TmTraceSwitch.SystemSwitch.Level.ToString();
 
 			Button okButton = new Button();
 			okButton.Text = "OK";
@@ -66,10 +61,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Options
 		{
 			TmTraceLevel level = (TmTraceLevel)Enum.Parse(typeof(TmTraceLevel), (string)m_levelComboBox.SelectedItem);
 			TmTraceSwitch.SetLevelForAllSwitches(level);
-			if (m_designerService != null)
-			{
-				m_designerService.Settings[m_traceLevelSetting] = level.ToString();
-			}
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Design;
 using System.Windows.Forms;
@@ -19,7 +20,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 		#region Fields
 		private readonly IServiceContainer m_services;
 		private readonly ArrayList m_pendingTasks = new ArrayList();
-		private readonly ArrayList m_taskItems = new ArrayList();
 		#endregion
 
 		#region Constructors
@@ -127,16 +127,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 
 		#region Task list
 		/// <summary>
-		/// Removes the explorer's entries from the task list, and the errors not yet put there.
+		/// Drops the errors not yet put in the task list.
 		/// </summary>
 		public void ClearTaskList()
 		{
 			m_pendingTasks.Clear();
-			foreach (EnvDTE.TaskItem item in m_taskItems)
-			{
-				item.Delete();
-			}
-			m_taskItems.Clear();
 		}
 
 		/// <summary>
@@ -160,20 +155,15 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 		}
 
 		/// <summary>
-		/// Puts the errors added since the last update in the task list of the development environment
-		/// (EnvDTE), when the services hold one.
+		/// Puts the errors added since the last update in the task list: the T&amp;M log, where each is traced as
+		/// an error of the category <see cref="TaskListPrefix"/> + "Errors", followed by <see cref="TaskListAdvice"/>.
 		/// </summary>
 		public void UpdateTaskList()
 		{
-			EnvDTE.DTE dte = GetService(typeof(EnvDTE.DTE)) as EnvDTE.DTE;
-			if (dte != null)
+			foreach (string message in m_pendingTasks)
 			{
-				EnvDTE.TaskItems taskItems = ((EnvDTE.TaskList)dte.Windows.Item(EnvDTE.Constants.vsWindowKindTaskList).Object).TaskItems;
-				foreach (string message in m_pendingTasks)
-				{
-					m_taskItems.Add(taskItems.Add(TaskListPrefix + "Errors", string.Empty, message + TaskListAdvice,
-						EnvDTE.vsTaskPriority.vsTaskPriorityHigh, EnvDTE.vsTaskIcon.vsTaskIconNone, false, string.Empty, -1, true, true));
-				}
+				Trace.WriteLineIf(TmTraceSwitch.SystemSwitch.TraceError,
+					new TmTraceEntry(this, TmTraceSwitch.SystemSwitch, TmTraceLevel.Error, message + TaskListAdvice), TaskListPrefix + "Errors");
 			}
 			m_pendingTasks.Clear();
 		}
