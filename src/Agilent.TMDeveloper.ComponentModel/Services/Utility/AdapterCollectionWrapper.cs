@@ -83,53 +83,20 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 		}
 
 		/// <summary>
-		/// The public adapter types, from the loaded assemblies, that the collection can hold and that can be created.
+		/// The type of the adapters the collection holds: T of an AdapterCollection&lt;T&gt;, else ServiceAdapter.
 		/// </summary>
-		private Type[] NewAdapterTypes
+		private Type AdapterType
 		{
 			get
 			{
-				// An AdapterCollection<T> holds adapters of type T.
-				Type itemType = typeof (ServiceAdapter);
 				for (Type type = m_AdapterCollection.GetType(); type != null; type = type.BaseType)
 				{
 					if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof (AdapterCollection<>))
 					{
-						itemType = type.GetGenericArguments()[0];
-						break;
+						return type.GetGenericArguments()[0];
 					}
 				}
-
-				ArrayList adapterTypes = new ArrayList();
-				foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-				{
-					Type[] types;
-					try
-					{
-						types = assembly.GetTypes();
-					}
-					catch (ReflectionTypeLoadException ex)
-					{
-						types = ex.Types;
-					}
-
-					foreach (Type type in types)
-					{
-						try
-						{
-							if (type != null && type.IsPublic && !type.IsAbstract && itemType.IsAssignableFrom(type) &&
-								type.GetConstructor(Type.EmptyTypes) != null)
-							{
-								adapterTypes.Add(type);
-							}
-						}
-						catch (TypeLoadException)
-						{
-							// A type whose fields name a missing assembly (WPF under Mono) is not an adapter we can create.
-						}
-					}
-				}
-				return (Type[]) adapterTypes.ToArray(typeof (Type));
+				return typeof (ServiceAdapter);
 			}
 		}
 
@@ -162,25 +129,53 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 			{
 				// A collection editor keeps the item types it first computes, so each edit gets a new one.
 				AdapterCollectionWrapper wrapper = (AdapterCollectionWrapper) context.Instance;
-				return new AdapterArrayEditor(wrapper.NewAdapterTypes).EditValue(context, provider, value);
+				return new AdapterArrayEditor(wrapper.AdapterType).EditValue(context, provider, value);
 			}
 		}
 
 		/// <summary>
-		/// The collection dialog: add (of the given types), remove and move adapters.
+		/// The collection dialog for an array of the collection's adapter type: add (of the public adapter types, from
+		/// the loaded assemblies, that can be created), remove and move adapters. The item types come from the array
+		/// type alone, because Mono asks for them while the base constructor runs.
 		/// </summary>
 		private class AdapterArrayEditor : ArrayEditor
 		{
-			private readonly Type[] m_NewItemTypes;
-
-			public AdapterArrayEditor(Type[] newItemTypes) : base(typeof (ServiceAdapter[]))
+			public AdapterArrayEditor(Type adapterType) : base(adapterType.MakeArrayType())
 			{
-				m_NewItemTypes = newItemTypes;
 			}
 
 			protected override Type[] CreateNewItemTypes()
 			{
-				return m_NewItemTypes;
+				ArrayList adapterTypes = new ArrayList();
+				foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					Type[] types;
+					try
+					{
+						types = assembly.GetTypes();
+					}
+					catch (ReflectionTypeLoadException ex)
+					{
+						types = ex.Types;
+					}
+
+					foreach (Type type in types)
+					{
+						try
+						{
+							if (type != null && type.IsPublic && !type.IsAbstract && CollectionItemType.IsAssignableFrom(type) &&
+								type.GetConstructor(Type.EmptyTypes) != null)
+							{
+								adapterTypes.Add(type);
+							}
+						}
+						catch (TypeLoadException)
+						{
+							// A type whose fields name a missing assembly (WPF under Mono) is not an adapter we can create.
+						}
+					}
+				}
+				return (Type[]) adapterTypes.ToArray(typeof (Type));
 			}
 		}
 

@@ -958,9 +958,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Serialization
 				//any other attribute that has changed will be written; so it's
 				//safe to walk across and call the set_ method on any elements contained
 				//under the adapter node.
-			    DeserializeProperties( adapterNode.ChildNodes, sa );
 			    IContainer container = adapters;
 			    container.Add(sa, adapterName);
+			    DeserializeProperties( adapterNode.ChildNodes, sa );
 
 			    if (position != null)
 			    {

@@ -813,7 +813,7 @@ public partial class BaseServiceManager : Component, ITmServiceManager, IService
 
         try
         {
-            fileStream = File.Open(filename, FileMode.OpenOrCreate);
+            fileStream = File.Open(filename, FileMode.OpenOrCreate, FileAccess.Read);
             if (fileStream.Length == 0)
             {
                 return;
