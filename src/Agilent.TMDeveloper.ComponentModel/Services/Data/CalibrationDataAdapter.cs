@@ -11,15 +11,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
     [DesignerCategory("Code")]
     public abstract class CalibrationDataAdapter : DataAdapter
     {
-        #region Events
-
-        /// <summary>
-        /// Occurs when the adapter's catalog has changed, other than by a refresh the manager asked for.
-        /// </summary>
-        public event EventHandler CatalogChanged;
-
-        #endregion
-
         #region Abstract Methods
 
         /// <summary>
@@ -89,22 +80,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// </summary>
         /// <returns>The catalog, or null if the adapter has none yet.</returns>
         public abstract DataSet GetCatalog();
-
-        #endregion
-
-        #region Event Raisers
-
-        /// <summary>
-        /// Raises the <see cref="CatalogChanged"/> event.
-        /// </summary>
-        /// <param name="e">The event data.</param>
-        protected virtual void OnCatalogChanged(EventArgs e)
-        {
-            if (CatalogChanged != null)
-            {
-                CatalogChanged(this, e);
-            }
-        }
 
         #endregion
     }

@@ -49,17 +49,26 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         #region Fields
 
         private const string c_DataSetName = "CalibrationData";
-        private const string c_FileExtension = ".xml";
         private const string c_TypeName = "TypeName";
         private const string c_AssemblyName = "AssemblyName";
         private const string c_CodeBase = "CodeBase";
         private const string c_TimeStamp = "TimeStamp";
         private const string c_UniqueIdentifier = "UniqueIdentifier";
 
-        private readonly object m_syncRoot = new object();
-        private string m_directory = CommonDirectories.DefaultCalibrationDataDirectory;
+        private readonly TmDataFolder m_folder;
         private string m_invalidatedDirectory = CommonDirectories.DefaultInvalidatedCalibrationDataDirectory;
-        private DataSet m_catalog;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Creates an adapter that keeps calibration data in the default calibration data folder.
+        /// </summary>
+        public CalibrationDataFileSystemAdapter()
+        {
+            m_folder = new TmDataFolder(this, CommonDirectories.DefaultCalibrationDataDirectory, "calibration data", AddToCatalog);
+        }
 
         #endregion
 
@@ -74,19 +83,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         [TypeConverter(typeof(CalibrationDataDirectoryNameConverter))]
         public string CalibrationDataDirectory
         {
-            get { return m_directory; }
-            set
-            {
-                string directory = CommonDirectories.CheckPath(value, false);
-                lock (m_syncRoot)
-                {
-                    if (m_directory != directory)
-                    {
-                        m_directory = directory;
-                        m_catalog = null;
-                    }
-                }
-            }
+            get { return m_folder.DirectoryName; }
+            set { m_folder.DirectoryName = value; }
         }
 
         /// <summary>
@@ -109,13 +107,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         [Browsable(false)]
         public override bool NeedsRefresh
         {
-            get
-            {
-                lock (m_syncRoot)
-                {
-                    return m_catalog == null;
-                }
-            }
+            get { return m_folder.NeedsRefresh; }
         }
 
         #endregion
@@ -176,20 +168,14 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             information[c_TimeStamp] = XmlConvert.ToString(DateTime.Now, XmlDateTimeSerializationMode.RoundtripKind);
             information[c_UniqueIdentifier] = key;
 
-            string file = GetFile(key);
+            string file = m_folder.GetFile(key);
             TmDataFile.Write(file, c_DataSetName, calData, information);
 
             Trace.WriteLineIf(TmTraceSwitch.DataSwitch.TraceInfo2,
                 new TmTraceEntry(requestor, TmTraceSwitch.DataSwitch, TmTraceLevel.Info2,
                     "Calibration data stored in {0}.", file));
 
-            lock (m_syncRoot)
-            {
-                if (m_catalog != null)
-                {
-                    AddToCatalog(m_catalog.Tables[0], key, TmDataFile.Read(file));
-                }
-            }
+            m_folder.UpdateCatalog(file);
             OnCatalogChanged(EventArgs.Empty);
             return true;
         }
@@ -231,7 +217,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         {
             CalibrationData calData = calibrationData as CalibrationData;
             string key = (calData == null) ? null : calData.ExtendedProperties[c_UniqueIdentifier] as string;
-            if (key == null || !File.Exists(GetFile(key)))
+            if (key == null || !File.Exists(m_folder.GetFile(key)))
             {
                 throw new DataComponentNotFoundException(
                     "Adapter " + AdapterName + " does not hold the calibration data " + calibrationData + ".", calibrationData);
@@ -248,28 +234,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// <returns>The calibration data.</returns>
         public override object GetDataByKey(string adapterDataKey, Type calDataType)
         {
-            string file = GetFile(adapterDataKey);
-            if (!File.Exists(file))
-            {
-                throw new DataComponentNotFoundException(
-                    "Adapter " + AdapterName + " holds no calibration data with the key " + adapterDataKey + ".", adapterDataKey);
-            }
-
-            DataSet stored = TmDataFile.Read(file);
-            Type type = TmDataFile.ResolveType(
-                stored.ExtendedProperties[c_TypeName] as string, stored.ExtendedProperties[c_AssemblyName] as string);
-            if (type == null)
-            {
-                type = calDataType;
-            }
-            if (type == null || (calDataType != null && !calDataType.IsAssignableFrom(type)))
-            {
-                throw new DataComponentSerializationException(
-                    "The calibration data " + adapterDataKey + " of type " + stored.ExtendedProperties[c_TypeName] +
-                    " cannot be loaded as " + calDataType + ".");
-            }
-
-            return TmDataFile.Load(stored, type);
+            return m_folder.GetData(adapterDataKey, calDataType);
         }
 
         /// <summary>
@@ -278,12 +243,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// <param name="adapterDataKey">The key: the unique identifier of the data.</param>
         public override void InvalidateDataByKey(string adapterDataKey)
         {
-            if (!File.Exists(GetFile(adapterDataKey)))
-            {
-                throw new DataComponentNotFoundException(
-                    "Adapter " + AdapterName + " holds no calibration data with the key " + adapterDataKey + ".", adapterDataKey);
-            }
-
+            m_folder.GetExistingFile(adapterDataKey);
             Invalidate(adapterDataKey);
             OnCatalogChanged(EventArgs.Empty);
         }
@@ -294,30 +254,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// </summary>
         public override void Refresh()
         {
-            DataSet catalog = CalibrationDataManager.CreateFormattedDataSet();
-            string directory = CommonDirectories.DecodeDirectoryName(m_directory);
-
-            if (Directory.Exists(directory))
-            {
-                foreach (string file in Directory.GetFiles(directory, "*" + c_FileExtension))
-                {
-                    try
-                    {
-                        AddToCatalog(catalog.Tables[0], Path.GetFileNameWithoutExtension(file), TmDataFile.Read(file));
-                    }
-                    catch (Exception ex)
-                    {
-                        Trace.WriteLineIf(TmTraceSwitch.DataSwitch.TraceWarning,
-                            new TmTraceEntry(this, TmTraceSwitch.DataSwitch, TmTraceLevel.Warning, ex,
-                                "Calibration data file {0} left out of the catalog.", file));
-                    }
-                }
-            }
-
-            lock (m_syncRoot)
-            {
-                m_catalog = catalog;
-            }
+            m_folder.Refresh(CalibrationDataManager.CreateFormattedDataSet(), "Calibration data file {0} left out of the catalog.");
         }
 
         /// <summary>
@@ -326,22 +263,14 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// <returns>The catalog, or null if it has not been built.</returns>
         public override DataSet GetCatalog()
         {
-            lock (m_syncRoot)
-            {
-                return (m_catalog == null) ? null : m_catalog.Copy();
-            }
+            return m_folder.GetCatalog();
         }
 
         #endregion
 
         #region Private Methods
 
-        private string GetFile(string key)
-        {
-            return Path.Combine(CommonDirectories.DecodeDirectoryName(m_directory), key + c_FileExtension);
-        }
-
-        private void AddToCatalog(DataTable catalog, string key, DataSet stored)
+        private void AddToCatalog(DataTable catalog, string file, DataSet stored)
         {
             DataRow row = catalog.NewRow();
             DataTable data = stored.Tables[0];
@@ -353,7 +282,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             row[CalibrationDataManager.ColumnNames.AssemblyNameColumn] = stored.ExtendedProperties[c_AssemblyName];
             row[c_CodeBase] = stored.ExtendedProperties[c_CodeBase];
             row[CalibrationDataManager.ColumnNames.Adapter] = AdapterName;
-            row[CalibrationDataManager.ColumnNames.AdapterKey] = key;
+            row[CalibrationDataManager.ColumnNames.AdapterKey] = Path.GetFileNameWithoutExtension(file);
             row[CalibrationDataManager.ColumnNames.ResourceKindColumn] = ResourceKind.CalibrationData.ToString();
             catalog.Rows.Add(row);
         }
@@ -371,40 +300,35 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
             string subjectOfCalibration = request.SubjectOfCalibration as string;
             DateTime reference = (request.TimeStamp == DateTime.MinValue) ? DateTime.Now : request.TimeStamp;
-            ArrayList rows = new ArrayList();
 
-            lock (m_syncRoot)
+            return m_folder.FindRows(delegate(DataRow row)
             {
-                foreach (DataRow row in m_catalog.Tables[0].Rows)
+                if ((row[CalibrationDataManager.ColumnNames.SubjectOfCalibration] as string) != subjectOfCalibration ||
+                    (row["Label"] as string) != request.Label)
                 {
-                    if ((row[CalibrationDataManager.ColumnNames.SubjectOfCalibration] as string) != subjectOfCalibration ||
-                        (row["Label"] as string) != request.Label)
-                    {
-                        continue;
-                    }
-
-                    DateTime timeStamp = (DateTime)row[c_TimeStamp];
-                    if ((request.TimeStamp != DateTime.MinValue && timeStamp > request.TimeStamp) ||
-                        (request.Duration != TimeSpan.Zero && timeStamp < reference - request.Duration))
-                    {
-                        continue;
-                    }
-
-                    if (request.Type != null)
-                    {
-                        Type type = TmDataFile.ResolveType(
-                            row[CalibrationDataManager.ColumnNames.TypeNameColumn] as string,
-                            row[CalibrationDataManager.ColumnNames.AssemblyNameColumn] as string);
-                        if (type == null || !request.Type.IsAssignableFrom(type))
-                        {
-                            continue;
-                        }
-                    }
-
-                    rows.Add(row);
+                    return false;
                 }
-            }
-            return rows;
+
+                DateTime timeStamp = (DateTime)row[c_TimeStamp];
+                if ((request.TimeStamp != DateTime.MinValue && timeStamp > request.TimeStamp) ||
+                    (request.Duration != TimeSpan.Zero && timeStamp < reference - request.Duration))
+                {
+                    return false;
+                }
+
+                if (request.Type != null)
+                {
+                    Type type = TmDataFile.ResolveType(
+                        row[CalibrationDataManager.ColumnNames.TypeNameColumn] as string,
+                        row[CalibrationDataManager.ColumnNames.AssemblyNameColumn] as string);
+                    if (type == null || !request.Type.IsAssignableFrom(type))
+                    {
+                        return false;
+                    }
+                }
+
+                return true;
+            });
         }
 
         /// <summary>
@@ -412,7 +336,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// </summary>
         private void Invalidate(string key)
         {
-            string file = GetFile(key);
+            string file = m_folder.GetFile(key);
             string invalidatedDirectory = CommonDirectories.DecodeDirectoryName(m_invalidatedDirectory);
             try
             {
@@ -428,17 +352,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                     "Unable to move the calibration data file '" + file + "' to '" + invalidatedDirectory + "'.", ex);
             }
 
-            lock (m_syncRoot)
-            {
-                if (m_catalog != null)
-                {
-                    DataRow row = m_catalog.Tables[0].Rows.Find(new object[] { AdapterName, key });
-                    if (row != null)
-                    {
-                        m_catalog.Tables[0].Rows.Remove(row);
-                    }
-                }
-            }
+            m_folder.RemoveFromCatalog(key);
         }
 
         #endregion

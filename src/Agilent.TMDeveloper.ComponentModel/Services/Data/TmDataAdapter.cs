@@ -75,15 +75,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
         #endregion
 
-        #region Events
-
-        /// <summary>
-        /// Occurs when the adapter's catalog has changed, other than by a refresh the manager asked for.
-        /// </summary>
-        public event EventHandler CatalogChanged;
-
-        #endregion
-
         #region Abstract Methods
 
         /// <summary>
@@ -149,22 +140,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// </summary>
         /// <returns>The catalog, or null if the adapter has none yet.</returns>
         public abstract DataSet GetCatalog();
-
-        #endregion
-
-        #region Event Raisers
-
-        /// <summary>
-        /// Raises the <see cref="CatalogChanged"/> event.
-        /// </summary>
-        /// <param name="e">The event data.</param>
-        protected virtual void OnCatalogChanged(EventArgs e)
-        {
-            if (CatalogChanged != null)
-            {
-                CatalogChanged(this, e);
-            }
-        }
 
         #endregion
     }

@@ -42,11 +42,20 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
         private const string c_InternalEditor = "Internal";
         private const string c_DataSetName = "TmData";
-        private const string c_FileExtension = ".xml";
 
-        private readonly object m_syncRoot = new object();
-        private string m_directory = CommonDirectories.DefaultDrivingDataDirectory;
-        private DataSet m_catalog;
+        private readonly TmDataFolder m_folder;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Creates an adapter that keeps its data in the default driving data folder.
+        /// </summary>
+        public TmDataFileSystemAdapter()
+        {
+            m_folder = new TmDataFolder(this, CommonDirectories.DefaultDrivingDataDirectory, "data instance", AddToCatalog);
+        }
 
         #endregion
 
@@ -61,19 +70,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         [TypeConverter(typeof(DrivingDataDirectoryNameConverter))]
         public string DrivingDataDirectory
         {
-            get { return m_directory; }
-            set
-            {
-                string directory = CommonDirectories.CheckPath(value, false);
-                lock (m_syncRoot)
-                {
-                    if (m_directory != directory)
-                    {
-                        m_directory = directory;
-                        m_catalog = null;
-                    }
-                }
-            }
+            get { return m_folder.DirectoryName; }
+            set { m_folder.DirectoryName = value; }
         }
 
         /// <summary>
@@ -83,13 +81,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         [Browsable(false)]
         public override bool NeedsRefresh
         {
-            get
-            {
-                lock (m_syncRoot)
-                {
-                    return m_catalog == null;
-                }
-            }
+            get { return m_folder.NeedsRefresh; }
         }
 
         #endregion
@@ -110,7 +102,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             }
 
             int number = 1;
-            while (File.Exists(GetFile(type.Name + number)))
+            while (File.Exists(m_folder.GetFile(type.Name + number)))
             {
                 number++;
             }
@@ -132,7 +124,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                 throw new ArgumentException("'" + key + "' cannot name a data instance: it must be a valid file name.");
             }
 
-            string file = GetFile(key);
+            string file = m_folder.GetFile(key);
             if (File.Exists(file))
             {
                 throw new DuplicateException("A data instance named '" + key + "' already exists in " + file + ".");
@@ -194,21 +186,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// <returns>The instance.</returns>
         public override object GetDataByKey(string adapterDataKey, Type type)
         {
-            DataSet stored = TmDataFile.Read(GetExistingFile(adapterDataKey));
-            Type storedType = TmDataFile.ResolveType(
-                stored.ExtendedProperties["TypeName"] as string, stored.ExtendedProperties["AssemblyName"] as string);
-            if (storedType == null)
-            {
-                storedType = type;
-            }
-            if (storedType == null || (type != null && !type.IsAssignableFrom(storedType)))
-            {
-                throw new DataComponentSerializationException(
-                    "The data instance " + adapterDataKey + " of type " + stored.ExtendedProperties["TypeName"] +
-                    " cannot be loaded as " + type + ".");
-            }
-
-            return TmDataFile.Load(stored, storedType);
+            return m_folder.GetData(adapterDataKey, type);
         }
 
         /// <summary>
@@ -219,7 +197,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// <param name="data">The instance, a <see cref="TmDataComponent"/>.</param>
         public override void SetDataByKey(string adapterDataKey, object data)
         {
-            string file = GetExistingFile(adapterDataKey);
+            string file = m_folder.GetExistingFile(adapterDataKey);
             DataSet stored = TmDataFile.Read(file);
 
             Hashtable information = new Hashtable();
@@ -236,7 +214,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// <param name="adapterDataKey">The key of the instance.</param>
         public override void RemoveDataByKey(string adapterDataKey)
         {
-            string file = GetExistingFile(adapterDataKey);
+            string file = m_folder.GetExistingFile(adapterDataKey);
             try
             {
                 File.Delete(file);
@@ -246,17 +224,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                 throw new DataComponentSerializationException("Unable to delete the data file '" + file + "'.", ex);
             }
 
-            lock (m_syncRoot)
-            {
-                if (m_catalog != null)
-                {
-                    DataRow row = m_catalog.Tables[0].Rows.Find(new object[] { AdapterName, adapterDataKey });
-                    if (row != null)
-                    {
-                        m_catalog.Tables[0].Rows.Remove(row);
-                    }
-                }
-            }
+            m_folder.RemoveFromCatalog(adapterDataKey);
             OnCatalogChanged(EventArgs.Empty);
         }
 
@@ -265,30 +233,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// </summary>
         public override void Refresh()
         {
-            DataSet catalog = TmDataManager.CreateFormattedDataSet();
-            string directory = CommonDirectories.DecodeDirectoryName(m_directory);
-
-            if (Directory.Exists(directory))
-            {
-                foreach (string file in Directory.GetFiles(directory, "*" + c_FileExtension))
-                {
-                    try
-                    {
-                        AddToCatalog(catalog.Tables[0], file, TmDataFile.Read(file));
-                    }
-                    catch (Exception ex)
-                    {
-                        Trace.WriteLineIf(TmTraceSwitch.DataSwitch.TraceWarning,
-                            new TmTraceEntry(this, TmTraceSwitch.DataSwitch, TmTraceLevel.Warning, ex,
-                                "Data file {0} left out of the catalog.", file));
-                    }
-                }
-            }
-
-            lock (m_syncRoot)
-            {
-                m_catalog = catalog;
-            }
+            m_folder.Refresh(TmDataManager.CreateFormattedDataSet(), "Data file {0} left out of the catalog.");
         }
 
         /// <summary>
@@ -297,31 +242,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// <returns>The catalog, or null if it has not been built.</returns>
         public override DataSet GetCatalog()
         {
-            lock (m_syncRoot)
-            {
-                return (m_catalog == null) ? null : m_catalog.Copy();
-            }
+            return m_folder.GetCatalog();
         }
 
         #endregion
 
         #region Private Methods
-
-        private string GetFile(string key)
-        {
-            return Path.Combine(CommonDirectories.DecodeDirectoryName(m_directory), key + c_FileExtension);
-        }
-
-        private string GetExistingFile(string key)
-        {
-            string file = GetFile(key);
-            if (!File.Exists(file))
-            {
-                throw new DataComponentNotFoundException(
-                    "Adapter " + AdapterName + " holds no data instance with the key " + key + ".", key);
-            }
-            return file;
-        }
 
         /// <summary>
         /// Writes an instance with the information about its type, and puts it in the catalog.
@@ -334,20 +260,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             information["CodeBase"] = type.Assembly.CodeBase;
             information["Version"] = type.Assembly.GetName().Version.ToString();
             TmDataFile.Write(file, c_DataSetName, data, information);
-
-            lock (m_syncRoot)
-            {
-                if (m_catalog != null)
-                {
-                    DataRow row = m_catalog.Tables[0].Rows.Find(
-                        new object[] { AdapterName, Path.GetFileNameWithoutExtension(file) });
-                    if (row != null)
-                    {
-                        m_catalog.Tables[0].Rows.Remove(row);
-                    }
-                    AddToCatalog(m_catalog.Tables[0], file, TmDataFile.Read(file));
-                }
-            }
+            m_folder.UpdateCatalog(file);
             OnCatalogChanged(EventArgs.Empty);
         }
 
