@@ -22,12 +22,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 			using (TempFolder folder = new TempFolder())
 			using (BaseServiceManager services = new BaseServiceManager())
 			{
-				string assembly = ComponentAssembly.CompileParts(folder.Path);
+				string assembly = ComponentParts.Compile(folder.Path);
 				ComponentManager manager = ComponentAssembly.Catalog(services, folder.Path);
 
 				manager.Refresh();
 
-				DataView rows = ComponentAssembly.Rows(manager, null);
+				DataView rows = ComponentParts.Rows(manager, null);
 				Assert.Equal(new string[] {
 					"Acme.Dmm34401|IVI-COM|DriverType|IVI-COM|False",
 					"Acme.IPowerPath|ConnectionInterface|ConnectionInterface||False",
@@ -50,7 +50,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 			using (TempFolder folder = new TempFolder())
 			using (BaseServiceManager services = new BaseServiceManager())
 			{
-				ComponentAssembly.CompileParts(folder.Path);
+				ComponentParts.Compile(folder.Path);
 				ComponentManager manager = ComponentAssembly.Catalog(services, folder.Path);
 				int refreshing = 0, changing = 0, changed = 0;
 				manager.ManagerRefreshing += delegate { Interlocked.Increment(ref refreshing); };
@@ -61,7 +61,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 
 				Assert.Equal(manager.Adapters.Count, refreshing);
 				Assert.True(SpinWait.SpinUntil(() => !manager.IsBusy(), Generous));
-				Assert.Equal(6, ComponentAssembly.Rows(manager, null).Count);
+				Assert.Equal(6, ComponentParts.Rows(manager, null).Count);
 				Assert.True(changed > 0 && changed == changing);
 			}
 		}
@@ -83,7 +83,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 
 				manager.Refresh();
 
-				Assert.Equal(beside ? 1 : 0, ComponentAssembly.Rows(manager, "TypeName = 'Derived'").Count);
+				Assert.Equal(beside ? 1 : 0, ComponentParts.Rows(manager, "TypeName = 'Derived'").Count);
 				Assert.Equal(beside ? new object[0] : new object[] { "Could not load types in assembly " + derived + ". Assembly containing base/interfaces may be missing." },
 					manager.RefreshErrors);
 			}
@@ -101,14 +101,14 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 			using (TempFolder folder = new TempFolder())
 			using (BaseServiceManager services = new BaseServiceManager())
 			{
-				string compiled = ComponentAssembly.CompileParts(folder.Path);
+				string compiled = ComponentParts.Compile(folder.Path);
 				string components = Directory.CreateDirectory(folder["components"]).FullName;
 				File.Copy(compiled, Path.Combine(components, fileName));
 				ComponentManager manager = ComponentAssembly.Catalog(services, components);
 
 				manager.Refresh();
 
-				Assert.Equal(listed ? 6 : 0, ComponentAssembly.Rows(manager, null).Count);
+				Assert.Equal(listed ? 6 : 0, ComponentParts.Rows(manager, null).Count);
 			}
 		}
 	}

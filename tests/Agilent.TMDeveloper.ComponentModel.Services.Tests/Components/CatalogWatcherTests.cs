@@ -30,12 +30,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 					manager.Refresh();
 
 					string dropped = Drop(manager, folder, components);
-					Assert.Equal(6, ComponentAssembly.Rows(manager, null).Count);
+					Assert.Equal(6, ComponentParts.Rows(manager, null).Count);
 
 					AutoResetEvent changed = Changed(manager);
 					File.Delete(dropped);
 					Assert.True(changed.WaitOne(Generous));
-					Assert.Empty(ComponentAssembly.Rows(manager, null));
+					Assert.Empty(ComponentParts.Rows(manager, null));
 				}
 			});
 		}
@@ -58,7 +58,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 
 						Drop(manager, folder, folder["components"]);
 
-						Assert.Equal(6, ComponentAssembly.Rows(manager, null).Count);
+						Assert.Equal(6, ComponentParts.Rows(manager, null).Count);
 					}
 				});
 			}
@@ -73,7 +73,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 		/// </summary>
 		static string Drop(ComponentManager manager, TempFolder folder, string components)
 		{
-			string compiled = ComponentAssembly.CompileParts(Directory.CreateDirectory(folder["staging"]).FullName);
+			string compiled = ComponentParts.Compile(Directory.CreateDirectory(folder["staging"]).FullName);
 			string dropped = Path.Combine(components, Path.GetFileName(compiled));
 			AutoResetEvent changed = Changed(manager);
 			File.Move(compiled, dropped);

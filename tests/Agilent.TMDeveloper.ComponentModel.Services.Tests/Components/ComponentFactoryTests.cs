@@ -22,10 +22,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 			using (TempFolder folder = new TempFolder())
 			using (BaseServiceManager services = new BaseServiceManager())
 			{
-				ComponentAssembly.CompileParts(folder.Path);
+				ComponentParts.Compile(folder.Path);
 				ComponentManager manager = ComponentAssembly.Catalog(services, folder.Path);
 				manager.Refresh();
-				DataRowView row = ComponentAssembly.Rows(manager, "TypeName = 'Acme.PowerTest'")[0];
+				DataRowView row = ComponentParts.Rows(manager, "TypeName = 'Acme.PowerTest'")[0];
 				Type type = new TypeInformation((string)row["TypeName"], (string)row["AssemblyName"], (string)row["CodeBase"]).ResolveToType(true, true);
 				TmComponent sequence = new TmComponent();
 				sequence.Locator = "/Sequence";

@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Linq;
 using System.Threading;
-using System.Windows.Forms;
 
 using Agilent.TMDeveloper.ComponentModel.Data;
 using Agilent.TMDeveloper.ComponentModel.Exceptions;
@@ -21,40 +18,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
 		{
 			Columns.Add("Name", typeof(string));
 			Columns.Add("Value", typeof(double));
-		}
-	}
-
-	/// <summary>
-	/// Handles the modal dialogs a call opens: a timer of the dialog's message loop hands each open dialog of a
-	/// type to a handler, which must close it.
-	/// </summary>
-	internal static class Dialogs
-	{
-		public static void Handle<T>(Action<T> handler, Action call) where T : Form
-		{
-			List<Form> handled = new List<Form>();
-			using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
-			{
-				timer.Interval = 100;
-				timer.Tick += delegate
-				{
-					foreach (T form in Application.OpenForms.OfType<T>().ToList())
-					{
-						if (form.Visible && !handled.Contains(form))
-						{
-							handled.Add(form);
-							handler(form);
-						}
-					}
-				};
-				timer.Start();
-				call();
-			}
-		}
-
-		public static void Click(Form form, string button)
-		{
-			((Button)form.Controls.Find(button, true)[0]).PerformClick();
 		}
 	}
 
@@ -80,16 +43,16 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
 		/// <summary>Creates an instance through the dialog, named as given (the proposed name if null).</summary>
 		public TmDataManager.DataInfo Create(Type type, string identifier)
 		{
-			TmDataManager.DataInfo created = null;
-			Dialogs.Handle<CreatePersistedInstanceForm>(form =>
+			using (Dialogs.WhenShown<CreatePersistedInstanceForm>(form => true, "Create Data Instance", form =>
 			{
 				if (identifier != null)
 				{
 					form.NewDataInfo.Identifier = identifier;
 				}
-				Dialogs.Click(form, "Open");
-			}, () => created = Manager.CreateData(null, type));
-			return created;
+			}))
+			{
+				return Manager.CreateData(null, type);
+			}
 		}
 
 		public void Dispose()
@@ -115,14 +78,16 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
 				d.Manager.DataViewChanged += delegate { viewChanges++; };
 
 				string proposed = null;
-				TmDataManager.DataInfo info = null;
-				Dialogs.Handle<CreatePersistedInstanceForm>(form =>
+				TmDataManager.DataInfo info;
+				using (Dialogs.WhenShown<CreatePersistedInstanceForm>(form => true, "Create Data Instance", form =>
 				{
 					proposed = form.NewDataInfo.Identifier;
 					form.NewDataInfo.Identifier = "Bench";
 					form.NewDataInfo.Description = "North bench";
-					Dialogs.Click(form, "Open");
-				}, () => info = d.Manager.CreateData(null, typeof(BenchSettings)));
+				}))
+				{
+					info = d.Manager.CreateData(null, typeof(BenchSettings));
+				}
 
 				Assert.Equal("BenchSettings1", proposed);
 				Assert.Equal("Default", info.Adapter);
@@ -142,11 +107,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
 				settings.Rows.Add("Gain", 1.0);
 				d.Manager.SetDataByKey(info.Adapter, info.AdapterSpecificKey, settings);
 
-				Dialogs.Handle<TmDataComponentEditor>(editor =>
+				using (Dialogs.WhenShown<TmDataComponentEditor>(editor => true, "OK", editor => editor.DataTable.Rows[0]["Value"] = 2.5))
 				{
-					editor.DataTable.Rows[0]["Value"] = 2.5;
-					Dialogs.Click(editor, "OK");
-				}, () => d.Manager.EditData(null, info.Adapter, info.AdapterSpecificKey, "Internal"));
+					d.Manager.EditData(null, info.Adapter, info.AdapterSpecificKey, "Internal");
+				}
 
 				settings = (BenchSettings)d.Manager.GetDataByKey(info.Adapter, info.AdapterSpecificKey, typeof(BenchSettings));
 				Assert.Single(settings.Rows);
@@ -179,10 +143,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
 		{
 			using (DrivingDataHost d = new DrivingDataHost())
 			{
-				TmDataManager.DataInfo none = new TmDataManager.DataInfo(null, null, null);
-				Dialogs.Handle<CreatePersistedInstanceForm>(form => Dialogs.Click(form, "Cancel"),
-					() => none = d.Manager.CreateData(null, typeof(BenchSettings)));
-				Assert.Null(none);
+				using (Dialogs.WhenShown<CreatePersistedInstanceForm>(form => true, "Cancel"))
+				{
+					Assert.Null(d.Manager.CreateData(null, typeof(BenchSettings)));
+				}
 				Assert.Empty(d.Manager.CreateView());
 
 				TmDataManager.DataInfo info = d.Create(typeof(BenchSettings), null);
@@ -190,11 +154,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
 				settings.Rows.Add("Gain", 1.0);
 				d.Manager.SetDataByKey(info.Adapter, info.AdapterSpecificKey, settings);
 
-				Dialogs.Handle<TmDataComponentEditor>(editor =>
+				using (Dialogs.WhenShown<TmDataComponentEditor>(editor => true, "Cancel", editor => editor.DataTable.Rows[0]["Value"] = 7.0))
 				{
-					editor.DataTable.Rows[0]["Value"] = 7.0;
-					Dialogs.Click(editor, "Cancel");
-				}, () => d.Manager.EditData(null, info.Adapter, info.AdapterSpecificKey, "Internal"));
+					d.Manager.EditData(null, info.Adapter, info.AdapterSpecificKey, "Internal");
+				}
 
 				settings = (BenchSettings)d.Manager.GetDataByKey(info.Adapter, info.AdapterSpecificKey, typeof(BenchSettings));
 				Assert.Equal(1.0, settings.Rows[0]["Value"]);

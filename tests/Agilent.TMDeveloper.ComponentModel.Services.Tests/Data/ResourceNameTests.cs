@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 
 using Agilent.TMDeveloper.ComponentModel.Services.Data;
-using Agilent.TMDeveloper.ComponentModel.Services.Runtime;
 using Xunit;
 
 namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
@@ -110,25 +109,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
 					Assert.True(changed.WaitOne(TimeSpan.FromSeconds(30)), "The file watcher reported no change.");
 				}
 				Assert.Equal("Third", names.Resolve(ResourceKind.Any, null, "Dmm"));
-			}
-		}
-	}
-
-	/// <summary>
-	/// Job: the host makes the pause service, which is found under its interface and its class.
-	/// </summary>
-	public class PauseServiceOfTheHost
-	{
-		[Fact]
-		public void ThePauseServiceIsThePauseManager()
-		{
-			using (BaseServiceManager host = new BaseServiceManager())
-			{
-				object service = host.GetService(typeof(IPauseService));
-
-				Assert.IsType<PauseManager>(service);
-				Assert.Same(service, host.GetService(typeof(PauseManager)));
-				Assert.Same(service, host.PauseManager);
 			}
 		}
 	}

@@ -15,12 +15,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Drivers
 		private static StationHost CreateHost()
 		{
 			return new StationHost(
-				StationHost.Session("DmmIO", typeof(VisaIOSessionConfiguration), StationHost.Dmm, StationHost.IO),
-				StationHost.Session("DmmDirect", typeof(DirectIOSessionConfiguration), StationHost.Dmm, StationHost.IO),
-				StationHost.Session("DmmJedi", typeof(JediDriverSessionConfiguration), StationHost.Dmm,
-					StationHost.IO + StationHost.DriverType(typeof(TestJediDriver))),
+				EquipmentFile.Session("DmmIO", typeof(VisaIOSessionConfiguration), StationHost.Dmm, EquipmentFile.IO),
+				EquipmentFile.Session("DmmDirect", typeof(DirectIOSessionConfiguration), StationHost.Dmm, EquipmentFile.IO),
+				EquipmentFile.Session("DmmJedi", typeof(JediDriverSessionConfiguration), StationHost.Dmm,
+					EquipmentFile.IO + EquipmentFile.DriverType(typeof(TestJediDriver))),
 				IviSession("DmmIvi", typeof(TestIviDriver), StationHost.Dmm, true, false, ""),
-				StationHost.Session("Absent", typeof(VisaIOSessionConfiguration), StationHost.Absent, StationHost.IO),
+				EquipmentFile.Session("Absent", typeof(VisaIOSessionConfiguration), StationHost.Absent, EquipmentFile.IO),
 				IviSession("IviReset", typeof(TestIviDriver), StationHost.Dmm, false, true, ""),
 				IviSession("IviOptions", typeof(TestIviDriver), StationHost.Dmm, false, false, "Cache=false"),
 				IviSession("IviUnregistered", typeof(UnregisteredIviDriver), StationHost.Dmm, false, false, ""));
@@ -28,9 +28,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Drivers
 
 		private static string IviSession(string name, Type driverType, string resource, bool idQuery, bool reset, string options)
 		{
-			return StationHost.Session(name, typeof(IviComSessionConfiguration), resource, string.Format(
+			return EquipmentFile.Session(name, typeof(IviComSessionConfiguration), resource, string.Format(
 				"<IdQueryAtInitialize>{0}</IdQueryAtInitialize><ResetAtInitialize>{1}</ResetAtInitialize><Options>{2}</Options>{3}",
-				idQuery, reset, options, StationHost.DriverType(driverType)));
+				idQuery, reset, options, EquipmentFile.DriverType(driverType)));
 		}
 
 		[Theory]

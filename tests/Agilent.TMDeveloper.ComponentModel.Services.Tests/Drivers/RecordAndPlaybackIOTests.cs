@@ -17,9 +17,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Drivers
 		private static StationHost CreateHost()
 		{
 			return new StationHost(
-				StationHost.Session("DmmIO", typeof(VisaIOSessionConfiguration), StationHost.Dmm, StationHost.IO),
-				StationHost.Session("DmmJedi", typeof(JediDriverSessionConfiguration), StationHost.Dmm,
-					StationHost.IO + StationHost.DriverType(typeof(TestJediDriver))));
+				EquipmentFile.Session("DmmIO", typeof(VisaIOSessionConfiguration), StationHost.Dmm, EquipmentFile.IO),
+				EquipmentFile.Session("DmmJedi", typeof(JediDriverSessionConfiguration), StationHost.Dmm,
+					EquipmentFile.IO + EquipmentFile.DriverType(typeof(TestJediDriver))));
 		}
 
 		private static VirtualizingManager Virtualizer(StationHost host)

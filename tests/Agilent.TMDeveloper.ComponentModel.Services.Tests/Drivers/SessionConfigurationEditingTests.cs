@@ -15,19 +15,19 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Drivers
 		private const string Ivi = "<IdQueryAtInitialize>True</IdQueryAtInitialize><ResetAtInitialize>False</ResetAtInitialize>";
 
 		[Theory]
-		[InlineData(typeof(VisaIOSessionConfiguration), StationHost.IO, "Timeout", "5000")]
-		[InlineData(typeof(VisaIOSessionConfiguration), StationHost.IO, "VisaResourceName", StationHost.Scope)]
-		[InlineData(typeof(DirectIOSessionConfiguration), StationHost.IO, "LockedAtOpen", "True")]
-		[InlineData(typeof(JediDriverSessionConfiguration), StationHost.IO, "OpenTimeout", "4000")]
+		[InlineData(typeof(VisaIOSessionConfiguration), EquipmentFile.IO, "Timeout", "5000")]
+		[InlineData(typeof(VisaIOSessionConfiguration), EquipmentFile.IO, "VisaResourceName", StationHost.Scope)]
+		[InlineData(typeof(DirectIOSessionConfiguration), EquipmentFile.IO, "LockedAtOpen", "True")]
+		[InlineData(typeof(JediDriverSessionConfiguration), EquipmentFile.IO, "OpenTimeout", "4000")]
 		[InlineData(typeof(IviComSessionConfiguration), Ivi + "<Options>Cache=false</Options>", "Options", "Simulate=true")]
 		[InlineData(typeof(VxipnpSessionConfiguration), Ivi, "ResetAtInitialize", "True")]
 		public void EditBuildsANewConfigurationWithTheValueChanged(Type configurationType, string values, string property, string text)
 		{
 			string driverType = configurationType == typeof(VisaIOSessionConfiguration) || configurationType == typeof(DirectIOSessionConfiguration)
-				? "" : StationHost.DriverType(typeof(TestIviDriver));
-			using (StationHost host = new StationHost(StationHost.Session("Edited", configurationType, StationHost.Dmm, values + driverType)))
+				? "" : EquipmentFile.DriverType(typeof(TestIviDriver));
+			using (StationHost host = new StationHost(EquipmentFile.Session("Edited", configurationType, StationHost.Dmm, values + driverType)))
 			{
-				DriverSessionInfo session = host.Asset("Dmm").Sessions[0];
+				DriverSessionInfo session = host.Configuration.Assets["Dmm"].Sessions[0];
 				DriverSessionConfiguration before = session.DriverSessionConfiguration;
 				PropertyDescriptor descriptor = TypeDescriptor.GetProperties(session)[property];
 				object value = descriptor.Converter.ConvertFromInvariantString(text);

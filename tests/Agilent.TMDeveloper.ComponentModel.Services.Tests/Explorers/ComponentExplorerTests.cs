@@ -64,11 +64,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 			{
 				host.Compile(Bench);
 				ComponentExplorer explorer = Open(host);
-				PickingDesigner designer = host.ActivateDesigner();
+				PickingDesigner designer = host.Shell.Open();
 				ListView tests = List(explorer, "Test");
 
 				tests.Items.Cast<ListViewItem>().Single(i => i.Text == "GainTest").Selected = true;
-				ExplorerHost.Call(tests, "OnDoubleClick", EventArgs.Empty);
+				NonPublic.Call(tests, "OnDoubleClick", EventArgs.Empty);
 
 				TmToolboxItem item = (TmToolboxItem)designer.Picked;
 				Assert.Equal(new object[] { "Bench.GainTest", "GainTest", "Test", false, false },
@@ -133,7 +133,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 				Assert.Equal(new[] { "Limit: Pointer, GainLimit", "Test: Pointer, GainTest" }, Lists(explorer));
 
 				// The active designer requires the Test category; its parameters take the place of the user's.
-				PickingDesigner designer = host.ActivateDesigner();
+				PickingDesigner designer = host.Shell.Open();
 				host.DesignerSupport.SetExplorerFiltering(designer, new FilterParameters[] { new ComponentFilterParameters { TypeName = "noise" } });
 				ExplorerHost.WaitFor(() => Lists(explorer).Length == 1, "the designer's filter");
 				Assert.Equal(new[] { "Test: Pointer, NoiseTest" }, Lists(explorer));

@@ -114,8 +114,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 				bench.Open();
 				bench.Select(null);
 				string edited = null;
-				using (ExplorerHost.WhenShown<CreatePersistedInstanceForm>(f => true, "Create Data Instance"))
-				using (ExplorerHost.WhenShown<TmDataComponentEditor>(f => true, "OK", f => edited = f.Text + " " + f.DataTable.GetType()))
+				using (Dialogs.WhenShown<CreatePersistedInstanceForm>(f => true, "Create Data Instance"))
+				using (Dialogs.WhenShown<TmDataComponentEditor>(f => true, "OK", f => edited = f.Text + " " + f.DataTable.GetType()))
 					ExplorerHost.Click(bench.Control, "toolBar1", "addButton");
 
 				Assert.Equal("Edit Data - Sweep Bench.Sweep", edited);
@@ -134,12 +134,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 				bench.Data.SetDataByKey("Default", "Sweep1", sweep);
 				bench.Open();
 				bench.Select("Sweep1");
-				using (ExplorerHost.WhenShown<TmDataComponentEditor>(f => true, "OK", f => f.DataTable.Rows[0]["Freq"] = 50.0))
+				using (Dialogs.WhenShown<TmDataComponentEditor>(f => true, "OK", f => f.DataTable.Rows[0]["Freq"] = 50.0))
 					ExplorerHost.Click(bench.Control, "toolBar1", "editButton");
 
 				Assert.Equal(new object[] { 50.0 }, ((DataTable)bench.Data.GetDataByKey("Default", "Sweep1", bench.Sweep)).Rows.Cast<DataRow>().Select(r => r["Freq"]));
 
-				ExplorerHost.Call(bench.Control, "deleteInstanceMenuItem_Click", null, EventArgs.Empty);
+				NonPublic.Call(bench.Control, "deleteInstanceMenuItem_Click", null, EventArgs.Empty);
 
 				Assert.False(File.Exists(bench.Host.Folder["Data/Sweep1.xml"]));
 				ExplorerHost.WaitFor(() => bench.Instances == "Bench.Sweep: Sweep2", "the instance to go");

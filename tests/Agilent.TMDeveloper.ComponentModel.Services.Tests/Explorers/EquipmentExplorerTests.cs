@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
@@ -17,18 +16,16 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 	{
 		sealed class Bench : IDisposable
 		{
-			const string Variable = "TM_SIMULATED_INSTRUMENTS";
-			readonly string m_oldInstruments = Environment.GetEnvironmentVariable(Variable);
 			public readonly ExplorerHost Host = new ExplorerHost();
+			readonly SimulatedInstruments m_instruments;
 			public readonly EquipmentExplorer Explorer;
 			public readonly Control Control;
 			public readonly TreeView Tree;
 
 			public Bench()
 			{
-				System.IO.File.WriteAllLines(Host.Folder["instruments.txt"], new[] {
-					"GPIB0::7::INSTR=Agilent Technologies,34401A,MY41012345,A.02.02", "GPIB0::9::INSTR=Agilent Technologies,E3631A,0,2.1-5.0-1.0" });
-				Environment.SetEnvironmentVariable(Variable, Host.Folder["instruments.txt"]);
+				m_instruments = new SimulatedInstruments(Host.Folder["instruments.txt"],
+					"GPIB0::7::INSTR=Agilent Technologies,34401A,MY41012345,A.02.02", "GPIB0::9::INSTR=Agilent Technologies,E3631A,0,2.1-5.0-1.0");
 				Host.Compile(@"
 	[TmComponentCategory(""AssetDescriptor"")] public class DmmDescriptor : Agilent.TMDeveloper.ComponentModel.Services.Station.AssetDescriptor { }
 	public class Scope : Agilent.TMDeveloper.ComponentModel.JediDriver { }");
@@ -53,17 +50,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 			/// <summary>The equipment file, each asset with a VisaIO session on GPIB0::7.</summary>
 			public void WriteFile(params string[] assets)
 			{
-				System.IO.File.WriteAllText(File, "<ConfigurationInfo><Assets>" + string.Concat(assets.Select(asset =>
-					"<AssetInfo type='" + Name(typeof(AssetInfo)) + "'><AcquisitionName>" + asset + "</AcquisitionName><Sessions>" +
-					"<DriverSessionInfo type='" + Name(typeof(DriverSessionInfo)) + "'><AcquisitionName>" + asset + "IO</AcquisitionName>" +
-					"<DriverSessionConfiguration type='" + Name(typeof(VisaIOSessionConfiguration)) + "'><Description /><VisaResourceName>GPIB0::7::INSTR" +
-					"</VisaResourceName><LockedAtOpen>False</LockedAtOpen><OpenTimeout>2000</OpenTimeout><Timeout>2000</Timeout>" +
-					"</DriverSessionConfiguration></DriverSessionInfo></Sessions></AssetInfo>")) + "</Assets></ConfigurationInfo>");
-			}
-
-			static string Name(Type type)
-			{
-				return type.FullName + ", " + type.Assembly.GetName().Name;
+				EquipmentFile.Write(File, EquipmentFile.Assets(assets.Select(asset => EquipmentFile.Asset(asset,
+					EquipmentFile.Session(asset + "IO", typeof(VisaIOSessionConfiguration), "GPIB0::7::INSTR", EquipmentFile.IO))).ToArray()));
 			}
 
 			/// <summary>The tree, a node a line, indented by depth.</summary>
@@ -81,7 +69,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 			public TreeNode Select(string text)
 			{
 				TreeNode node = Nodes(Tree.Nodes).First(n => n.Text.StartsWith(text));
-				ExplorerHost.Call(Control, "UpdateSelection", node);
+				NonPublic.Call(Control, "UpdateSelection", node);
 				Tree.SelectedNode = node;
 				return node;
 			}
@@ -103,15 +91,15 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 			public void Dispose()
 			{
 				Host.Dispose();
-				Environment.SetEnvironmentVariable(Variable, m_oldInstruments);
+				m_instruments.Dispose();
 			}
 		}
 
 		/// <summary>The picker of a type: chooses the type and accepts.</summary>
 		static IDisposable Pick(string typeName)
 		{
-			return ExplorerHost.WhenShown<Form>(f => f.GetType().Name == "TypePickerDialog", "OK",
-				f => ExplorerHost.Controls<ListView>(f).Single().Items.Cast<ListViewItem>().Single(i => i.Text == typeName).Selected = true);
+			return Dialogs.WhenShown<Form>(f => f.GetType().Name == "TypePickerDialog", "OK",
+				f => Dialogs.Controls<ListView>(f).Single().Items.Cast<ListViewItem>().Single(i => i.Text == typeName).Selected = true);
 		}
 
 		[Fact]
@@ -173,7 +161,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 				bench.Menu("addAssetInfoMenuItem");
 				ExplorerHost.WaitFor(() => bench.Lines.Length == 4, "the new equipment");
 
-				using (ExplorerHost.WhenShown<Form>(f => f.Text == "T&M Equipment", "Yes"))
+				using (Dialogs.WhenShown<Form>(f => f.Text == "T&M Equipment", "Yes"))
 					ExplorerHost.Click(bench.Control, "toolBar1", "refreshButton");
 
 				ExplorerHost.WaitFor(() => bench.Lines.Length == 3, "the file read again");
@@ -190,12 +178,13 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 				ExplorerHost.Click(bench.Control, "toolBar1", "findInstrumentsButton");
 				ExplorerHost.WaitFor(() => bench.Lines.Length == 4, "the instruments found");
 				Assert.Equal(new[] { "LocalConfiguration", "  Dmm, GPIB0::7", "    DmmIO  (VisaIO, GPIB0::7)", "  Equipment0, GPIB0::9 <TODO: Add Driver>" }, bench.Lines);
+				Assert.All(bench.Configuration.Assets.Cast<AssetInfo>(), asset => Assert.Equal(DetectedStatus.Detected, asset.DetectedStatus));
 
 				bench.Select("Dmm");
 				bench.Menu("assetQueryUpdateMenuItem", "send *IDN?, read respnose");
 
 				ExplorerHost.WaitFor(() => bench.Lines[1] == "  Dmm, 34401A, GPIB0::7", "the identity");
-				Assert.Equal("MY41012345", bench.Configuration.Assets[0].ManufacturerInformation.Serial);
+				Assert.Equal("Agilent Technologies:34401A:MY41012345", bench.Configuration.Assets[0].ManufacturerInformation.ToString());
 				ExplorerHost.Click(bench.Control, "toolBar1", "saveButton");
 			}
 		}
@@ -211,7 +200,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 				bench.Select("LocalConfiguration");
 				bench.Menu("addAssetInfoMenuItem");
 				string question = null;
-				using (ExplorerHost.WhenShown<Form>(f => f.GetType().Name == "AcceptMergeDialog", "Accept", f => question = f.Text))
+				using (Dialogs.WhenShown<Form>(f => f.GetType().Name == "AcceptMergeDialog", "Accept", f => question = f.Text))
 				{
 					bench.WriteFile("Dmm", "Psu", "Scope");
 					ExplorerHost.WaitFor(() => bench.Lines.Length == 7 && question != null, "the file accepted");
@@ -232,7 +221,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 				bench.Menu("addAssetInfoMenuItem");
 				ExplorerHost.WaitFor(() => bench.Lines.Length == 4, "the new equipment");
 
-				using (ExplorerHost.WhenShown<Form>(f => f.Text == "T&M Equipment", answer))
+				using (Dialogs.WhenShown<Form>(f => f.Text == "T&M Equipment", answer))
 					bench.Host.Services.Dispose();
 
 				XmlDocument file = new XmlDocument();

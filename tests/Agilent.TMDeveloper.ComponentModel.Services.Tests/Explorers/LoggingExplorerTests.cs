@@ -89,9 +89,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 				TmLogControl log = Open(host);
 				Assert.Equal(TmTraceLevel.All, TmTraceSwitch.StationSwitch.Level);
 				string offered = null;
-				using (ExplorerHost.WhenShown<LoggingOptions>(f => true, "OK", f =>
+				using (Dialogs.WhenShown<LoggingOptions>(f => true, "OK", f =>
 				{
-					ComboBox levels = ExplorerHost.Controls<ComboBox>(f).Single();
+					ComboBox levels = Dialogs.Controls<ComboBox>(f).Single();
 					offered = (string)levels.SelectedItem;
 					levels.SelectedItem = "Error";
 				}))

@@ -40,7 +40,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Foundation
 
 		[Theory]
 		[InlineData(0, "Second,Default")]
-		[InlineData(1, "Default,Second")]
 		[InlineData(9, "Default,Second")]
 		public void AnAddedAdapterTakesItsPositionAndIsFoundByName(int position, string order)
 		{

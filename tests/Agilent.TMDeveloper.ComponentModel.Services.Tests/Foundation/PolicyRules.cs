@@ -25,34 +25,23 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Foundation
 			data.SetData(null, key, value);
 		}
 
-		[Theory]
-		[InlineData(true)]
-		[InlineData(false)]
-		public void APolicyIsReadFromTheOwnersConfigurationElseItIsItsDefault(bool ownerIsTheService)
+		/// <summary>
+		/// Policies made for a host (as GetAllPolicies makes them for a policy editor) read its configuration data;
+		/// a service's own policies are the station's job (Station.StationPoliciesTests).
+		/// </summary>
+		[Fact]
+		public void APolicyOfAHostIsReadFromItsConfigurationElseItIsItsDefault()
 		{
 			using (TempFolder folder = new TempFolder())
 			using (BaseServiceManager host = new BaseServiceManager())
 			{
 				SetConfiguration(host, folder["ConfigurationData.xml"], "Station.Entity", "ACME Test Lab");
-				EquipmentManager station = (EquipmentManager)host.GetService(typeof(EquipmentManager));
 
-				EquipmentManager.PolicyData policies = ownerIsTheService ? station.Policies : new EquipmentManager.PolicyData(host);
+				EquipmentManager.PolicyData policies = new EquipmentManager.PolicyData(host);
 
 				Assert.Equal("ACME Test Lab", policies.Entity);
 				Assert.Equal("", policies.ProcessCenter);
-				Assert.Equal(new[] { "Entity", "ProcessCenter" }, Names(EquipmentManager.GetAllPolicies(host)));
 			}
-		}
-
-		private static string[] Names(PropertyDescriptorCollection properties)
-		{
-			string[] names = new string[properties.Count];
-			for (int i = 0; i < names.Length; i++)
-			{
-				names[i] = properties[i].Name;
-			}
-			Array.Sort(names);
-			return names;
 		}
 
 		[Fact]

@@ -41,8 +41,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 				string description = null;
 				host.WhenShown<PauseOnFailDialog>(dialog =>
 				{
-					description = RuntimeHost.Find<TextBox>(dialog, "failLabel").Text;
-					RuntimeHost.Find<Button>(dialog, button).PerformClick();
+					description = Dialogs.Find<TextBox>(dialog, "failLabel").Text;
+					Dialogs.Find<Button>(dialog, button).PerformClick();
 				});
 				results.Open(host.Test, "Test1", "Test", null);
 				results.AddValue(host.Test, "Power", 3.5, "dBm");
@@ -65,9 +65,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 				bool retryEnabled = true;
 				host.WhenShown<PauseOnFailDialog>(dialog =>
 				{
-					description = RuntimeHost.Find<TextBox>(dialog, "failLabel").Text;
-					retryEnabled = RuntimeHost.Find<Button>(dialog, "retryButton").Enabled;
-					RuntimeHost.Find<Button>(dialog, "continueButton").PerformClick();
+					description = Dialogs.Find<TextBox>(dialog, "failLabel").Text;
+					retryEnabled = Dialogs.Find<Button>(dialog, "retryButton").Enabled;
+					Dialogs.Find<Button>(dialog, "continueButton").PerformClick();
 				});
 				results.Open("/", "Test1", "Test", null);
 				results.AddValue("/Test1", "Outcome", Outcome.Fail, new Attribute[0]);
@@ -100,8 +100,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 				host.WhenShown<PauseOnFailDialog>(dialog =>
 				{
 					shown++;
-					RuntimeHost.Find<CheckBox>(dialog, "checkBox1").Checked = true;
-					RuntimeHost.Find<Button>(dialog, "continueButton").PerformClick();
+					Dialogs.Find<CheckBox>(dialog, "checkBox1").Checked = true;
+					Dialogs.Find<Button>(dialog, "continueButton").PerformClick();
 				});
 
 				Assert.False(status.CheckOnFail(host.Test, "Power too low", true));
@@ -141,8 +141,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 				string message = null;
 				host.WhenShown<ExceptionDialog>(dialog =>
 				{
-					message = RuntimeHost.Find<Label>(dialog, "messageLabel").Text + "|" + RuntimeHost.Find<TextBox>(dialog, "detailsTextBox").Text;
-					RuntimeHost.Find<Button>(dialog, button).PerformClick();
+					message = Dialogs.Find<Label>(dialog, "messageLabel").Text + "|" + Dialogs.Find<TextBox>(dialog, "detailsTextBox").Text;
+					Dialogs.Find<Button>(dialog, button).PerformClick();
 				});
 
 				Assert.Equal(retry, Check(() => host.Get<ITestStatusService>().CheckOnError(host.Test, new TimeoutException("No answer"), true)));

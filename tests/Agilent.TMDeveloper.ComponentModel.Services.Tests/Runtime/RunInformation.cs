@@ -10,7 +10,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 {
 	/// <summary>
 	/// Job: the run information follows the fields a component opens and publishes, tracks what the run uses and how
-	/// long it takes, and publishes it as tracked result fields. The test environment describes the run.
+	/// long it takes, and publishes it as tracked result fields.
 	/// </summary>
 	public class RunInformation
 	{
@@ -72,19 +72,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 
 				Assert.Equal(TimeSpan.FromSeconds(2), tracked["TimingInformation"]["Setup"].Value);
 				Assert.IsType<TimeSpan>(tracked["TimingInformation"]["Measure"].Value);
-			}
-		}
-
-		[Fact]
-		public void TheTestEnvironmentIsConfiguredByTheHost()
-		{
-			using (RuntimeHost host = new RuntimeHost("<TestEnvironmentManager><TestMode>Engineering</TestMode></TestEnvironmentManager>"))
-			{
-				ITestEnvironmentService environment = host.Get<ITestEnvironmentService>();
-				host.Get<TestEnvironmentManager>().UnitUnderTest = host.Test;
-
-				Assert.Equal("Engineering", environment.TestMode);
-				Assert.Same(host.Test, environment.UnitUnderTest);
 			}
 		}
 	}

@@ -83,20 +83,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 			Services.Dispose();
 			Folder.Dispose();
 		}
-
-		/// <summary>A control of a form by name.</summary>
-		public static T Find<T>(Control parent, string name) where T : Control
-		{
-			foreach (Control child in parent.Controls)
-			{
-				Control found = child.Name == name ? child : Find<T>(child, name);
-				if (found != null)
-				{
-					return (T)found;
-				}
-			}
-			return null;
-		}
 	}
 
 	/// <summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.ComponentModel;
-using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Reflection;
 using System.Windows.Forms;
@@ -12,89 +10,27 @@ using Xunit;
 namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 {
 	/// <summary>
-	/// The root designer of a document open in the host: it takes the toolbox item the user picks.
-	/// </summary>
-	internal sealed class RootDesigner : ComponentDesigner, IRootDesigner, IToolboxUser
-	{
-		public ToolboxItem Picked;
-
-		public ViewTechnology[] SupportedTechnologies
-		{
-			get { return new ViewTechnology[0]; }
-		}
-
-		public object GetView(ViewTechnology technology)
-		{
-			return null;
-		}
-
-		public bool GetToolSupported(ToolboxItem tool)
-		{
-			return true;
-		}
-
-		public void ToolPicked(ToolboxItem tool)
-		{
-			Picked = tool;
-		}
-	}
-
-	/// <summary>
-	/// TmDesignerSupportService brokers between the explorers and the host's designers: the selected toolbox
-	/// item, drag and drop data, the explorer filters of each root designer and the persisted settings.
+	/// TmDesignerSupportService brokers between the explorers and the host's designers: the host's toolbox item
+	/// when no explorer has one (an explorer's item picked by the designer is Explorers.ComponentExplorerTests'),
+	/// drag and drop data, the explorer filters of each root designer and the persisted settings.
 	/// </summary>
 	public class DesignerSupportTests
 	{
-		private IDesignerHost m_activeDesigner;
-
-		// A document of the host whose root component has the given root designer.
-		private static IDesignerHost Document(RootDesigner designer)
-		{
-			Component root = new Component();
-			return Fake<IDesignerHost>.Of((method, args) => method == "get_RootComponent" ? root : method == "GetDesigner" ? (object)designer : null);
-		}
-
-		[Fact]
-		public void ItemSelectedInAnExplorerIsPickedByTheActiveDesignerAndUsedUp()
-		{
-			RootDesigner designer = new RootDesigner();
-			m_activeDesigner = Document(designer);
-			FakeHost host = new FakeHost();
-			host.Services[typeof(IDesignerEventService)] = Fake<IDesignerEventService>.Of((method, args) => method == "get_ActiveDesigner" ? m_activeDesigner : null);
-
-			using (BaseServiceManager mgr = new BaseServiceManager(host))
-			{
-				TmDesignerSupportService support = mgr.TmDesignerSupportService;
-				TmExplorer explorer = mgr.EquipmentExplorer;
-				TmExplorer usedBy = null;
-				support.SelectedItemUsed += (sender, e) => usedBy = e.TmExplorer;
-
-				TmToolboxItem item = new TmToolboxItem();
-				support.SetSelectedToolboxItem(explorer, item);
-				explorer.ToolPicked();
-				Assert.Same(item, designer.Picked);
-
-				support.SelectedToolboxItemUsed();
-				Assert.Same(explorer, usedBy);
-				Assert.Null(support.GetSelectedToolboxItem());
-			}
-		}
-
 		[Fact]
 		public void WithoutAnExplorerItemTheHostToolboxAnswers()
 		{
 			ToolboxItem toolboxItem = new ToolboxItem();
 			int used = 0;
-			FakeHost host = new FakeHost();
-			host.Services[typeof(IToolboxService)] = Fake<IToolboxService>.Of((method, args) =>
-			{
-				if (method == "SelectedToolboxItemUsed")
-					used++;
-				return method == "GetSelectedToolboxItem" ? toolboxItem : null;
-			});
-
+			using (TestShell host = new TestShell())
 			using (BaseServiceManager mgr = new BaseServiceManager(host))
 			{
+				host.Services[typeof(IToolboxService)] = Fake<IToolboxService>.Of((method, args) =>
+				{
+					if (method == "SelectedToolboxItemUsed")
+						used++;
+					return method == "GetSelectedToolboxItem" ? toolboxItem : null;
+				});
+
 				TmDesignerSupportService support = mgr.TmDesignerSupportService;
 				Assert.Same(toolboxItem, support.GetSelectedToolboxItem());
 				support.SelectedToolboxItemUsed();
@@ -124,26 +60,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 		[Fact]
 		public void ExplorerFiltersFollowTheActiveRootDesigner()
 		{
-			RootDesigner designerA = new RootDesigner();
-			RootDesigner designerB = new RootDesigner();
-			IDesignerHost documentA = Document(designerA);
-			IDesignerHost documentB = Document(designerB);
-			m_activeDesigner = documentA;
-			ActiveDesignerEventHandler activeChanged = null;
-			DesignerEventHandler disposed = null;
-			FakeHost host = new FakeHost();
-			IDesignerEventService events = Fake<IDesignerEventService>.Of((method, args) =>
-			{
-				if (method == "add_ActiveDesignerChanged")
-					activeChanged = (ActiveDesignerEventHandler)args[0];
-				else if (method == "add_DesignerDisposed")
-					disposed = (DesignerEventHandler)args[0];
-				return method == "get_ActiveDesigner" ? m_activeDesigner : null;
-			});
-			host.Services[typeof(IDesignerEventService)] = events;
-
+			using (TestShell host = new TestShell())
 			using (BaseServiceManager mgr = new BaseServiceManager(host))
 			{
+				PickingDesigner designerA = host.Open();
+				PickingDesigner designerB = host.Open();
+				host.ActiveDesigner = designerA.Document;
 				TmDesignerSupportService support = mgr.TmDesignerSupportService;
 				PropertyInfo filter = typeof(TmDesignerSupportService).GetProperty("ComponentFilterParameters", BindingFlags.Instance | BindingFlags.NonPublic);
 				int requests = 0;
@@ -157,12 +79,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 				Assert.Equal(2, requests);
 				Assert.Same(filterA, filter.GetValue(support, null));
 
-				m_activeDesigner = documentB;
-				activeChanged(events, new ActiveDesignerEventArgs(documentA, documentB));
+				host.ActiveDesigner = designerB.Document;
 				Assert.Equal(3, requests);
 				Assert.Same(filterB, filter.GetValue(support, null));
 
-				disposed(events, new DesignerEventArgs(documentB));
+				host.Close(designerB.Document);
 				Assert.Null(filter.GetValue(support, null));
 			}
 		}

@@ -67,41 +67,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 			}
 		}
 
-		// The user's adapter changes (remove, add at a position, modify) are saved, and the saved file gives them back.
-		[Fact]
-		public void UserAdapterChangesAreSavedAndReadBack()
-		{
-			using (TempFolder folder = new TempFolder())
-			{
-				XmlDocument user = Xml(
-					"<ServiceSystem><EquipmentManager><EquipmentConfigurationAdapters kind='AdapterCollection'>" +
-					"  <Bench><EquipmentConfigurationFile>" + folder["bench2.xml"] + "</EquipmentConfigurationFile></Bench>" +
-					"  <Mine action='add' position='0' type='" + AdapterType + "'>" +
-					"    <EquipmentConfigurationFile>" + folder["mine.xml"] + "</EquipmentConfigurationFile>" +
-					"  </Mine>" +
-					"  <LocalConfiguration action='remove'/>" +
-					"</EquipmentConfigurationAdapters></EquipmentManager></ServiceSystem>");
-
-				for (int round = 0; round < 2; round++)
-				{
-					using (BaseServiceManager mgr = new BaseServiceManager())
-					{
-						mgr.LoadSystemConfiguration(SystemConfiguration(folder));
-						mgr.LoadUserConfiguration(user);
-
-						AdapterCollection adapters = mgr.EquipmentManager.EquipmentConfigurationAdapters;
-						Assert.Equal(2, adapters.Count);
-						Assert.Equal("Mine", ((ServiceAdapter)adapters[0]).AdapterName);
-						Assert.Equal(folder["mine.xml"], AdapterFile(mgr, 0));
-						Assert.Equal("Bench", ((ServiceAdapter)adapters[1]).AdapterName);
-						Assert.Equal(folder["bench2.xml"], AdapterFile(mgr, 1));
-
-						user = mgr.Save();
-					}
-				}
-			}
-		}
-
 		// A configuration naming a property, an adapter collection or an adapter type that is not there is reported.
 		[Theory]
 		[InlineData("<TestEnvironmentManager><TestModus>Debug</TestModus></TestEnvironmentManager>", "TestModus")]

@@ -19,19 +19,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 	/// </summary>
 	public class ServiceManagerDesignerTests
 	{
-		private static T Find<T>(Control parent, Func<T, bool> match = null) where T : Control
-		{
-			foreach (Control control in parent.Controls)
-			{
-				T found = control as T;
-				if (found == null || (match != null && !match(found)))
-					found = Find(control, match);
-				if (found != null)
-					return found;
-			}
-			return null;
-		}
-
 		private static TreeNode Child(TreeNode parent, string text)
 		{
 			return parent.Nodes.Cast<TreeNode>().Single(node => node.Text == text);
@@ -40,37 +27,23 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 		// Opens the property's editor as the property grid does, and clicks the buttons of its dialog.
 		private static object EditInCollectionDialog(object instance, PropertyDescriptor property, params string[] buttons)
 		{
-			Exception failure = null;
 			IWindowsFormsEditorService dialogs = Fake<IWindowsFormsEditorService>.Of((method, args) =>
 			{
 				Form dialog = (Form)args[0];
-				Timer clicker = new Timer { Interval = 100 };
-				clicker.Tick += delegate
+				using (Dialogs.WhenShown<Form>(form => form == dialog, form =>
 				{
-					clicker.Stop();
-					try
-					{
-						foreach (string text in buttons)
-							Find<Button>(dialog, button => button.Text == text).PerformClick();
-					}
-					catch (Exception e)
-					{
-						failure = e;
-						dialog.DialogResult = DialogResult.Cancel;
-					}
-				};
-				clicker.Start();
-				DialogResult result = dialog.ShowDialog();
-				clicker.Dispose();
-				return result;
+					foreach (string text in buttons)
+						Dialogs.Click(form, text);
+				}))
+				{
+					return dialog.ShowDialog();
+				}
 			});
 			ITypeDescriptorContext context = Fake<ITypeDescriptorContext>.Of((method, args) =>
 				method == "get_Instance" ? instance : method == "get_PropertyDescriptor" ? property :
 				method == "OnComponentChanging" ? (object)true : method == "GetService" && (Type)args[0] == typeof(IWindowsFormsEditorService) ? dialogs : null);
 
-			object value = ((UITypeEditor)property.GetEditor(typeof(UITypeEditor))).EditValue(context, context, property.GetValue(instance));
-			Assert.Null(failure);
-			return value;
+			return ((UITypeEditor)property.GetEditor(typeof(UITypeEditor))).EditValue(context, context, property.GetValue(instance));
 		}
 
 		[Fact]
@@ -87,41 +60,25 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 				designer.SystemConfigurationFile = folder["system.xml"];
 				designer.UserConfigurationFile = folder["user.xml"];
 
-				Exception failure = null;
-				Timer timer = new Timer { Interval = 100 };
-				timer.Tick += delegate
+				using (Dialogs.WhenShown<ServiceManagerDesignerForm>(form => true, "OK", form =>
 				{
-					ServiceManagerDesignerForm form = Application.OpenForms.OfType<ServiceManagerDesignerForm>().FirstOrDefault();
-					if (form == null)
-						return;
-					timer.Stop();
-					try
-					{
-						// The user selects the equipment adapters; in their collection dialog the user adds an adapter
-						// and moves it before the built-in one, then sets its file.
-						TreeView tree = Find<TreeView>(form);
-						tree.SelectedNode = Child(Child(tree.Nodes[0], "EquipmentManager"), "EquipmentConfigurationAdapters");
-						object wrapper = Find<PropertyGrid>(form).SelectedObject;
-						PropertyDescriptor adapters = TypeDescriptor.GetProperties(wrapper)["Adapters"];
-						adapters.SetValue(wrapper, EditInCollectionDialog(wrapper, adapters, "Add", "Up", "OK"));
-						EquipmentConfigurationXmlFileAdapter added = (EquipmentConfigurationXmlFileAdapter)((ServiceAdapter[])adapters.GetValue(wrapper))[0];
-						added.EquipmentConfigurationFile = folder["added.xml"];
+					// The user selects the equipment adapters; in their collection dialog the user adds an adapter
+					// and moves it before the built-in one, then sets its file.
+					TreeView tree = Dialogs.Controls<TreeView>(form).First();
+					tree.SelectedNode = Child(Child(tree.Nodes[0], "EquipmentManager"), "EquipmentConfigurationAdapters");
+					object wrapper = Dialogs.Controls<PropertyGrid>(form).First().SelectedObject;
+					PropertyDescriptor adapters = TypeDescriptor.GetProperties(wrapper)["Adapters"];
+					adapters.SetValue(wrapper, EditInCollectionDialog(wrapper, adapters, "Add", "Up", "OK"));
+					EquipmentConfigurationXmlFileAdapter added = (EquipmentConfigurationXmlFileAdapter)((ServiceAdapter[])adapters.GetValue(wrapper))[0];
+					added.EquipmentConfigurationFile = folder["added.xml"];
 
-						TreeNode shown = Child(Child(tree.Nodes[0], "EquipmentManager"), "EquipmentConfigurationAdapters");
-						Assert.Equal(new[] { "EquipmentConfigurationXmlFileAdapter", "LocalConfiguration" },
-							shown.Nodes.Cast<TreeNode>().Select(node => node.Text));
-						Find<Button>(form, button => button.Text == "OK").PerformClick();
-					}
-					catch (Exception e)
-					{
-						failure = e;
-						form.DialogResult = DialogResult.Cancel;
-					}
-				};
-				timer.Start();
-				designer.Verbs.Cast<DesignerVerb>().Single(verb => verb.Text == "Configure Services").Invoke();
-				timer.Dispose();
-				Assert.Null(failure);
+					TreeNode shown = Child(Child(tree.Nodes[0], "EquipmentManager"), "EquipmentConfigurationAdapters");
+					Assert.Equal(new[] { "EquipmentConfigurationXmlFileAdapter", "LocalConfiguration" },
+						shown.Nodes.Cast<TreeNode>().Select(node => node.Text));
+				}))
+				{
+					designer.Verbs.Cast<DesignerVerb>().Single(verb => verb.Text == "Configure Services").Invoke();
+				}
 
 				XmlDocument saved = new XmlDocument();
 				saved.Load(folder["user.xml"]);

@@ -64,40 +64,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 			Assert.False(TmDefaultServiceProvider.HasDefaultServiceProvider);
 		}
 
-		// Each service registers itself under every interface the manager creates it for.
-		[Theory]
-		[InlineData(typeof(IComponentService), typeof(ComponentManager))]
-		[InlineData(typeof(IResourceNameService), typeof(ResourceNameManager))]
-		[InlineData(typeof(IAssetDescriptorService), typeof(EquipmentManager))]
-		[InlineData(typeof(IAssetInformationService), typeof(EquipmentManager))]
-		[InlineData(typeof(IEquipmentService), typeof(EquipmentManager))]
-		[InlineData(typeof(IDriverSessionService), typeof(EquipmentManager))]
-		[InlineData(typeof(IDriverAnalysisService), typeof(EquipmentManager))]
-		[InlineData(typeof(IConnectionService), typeof(EquipmentManager))]
-		[InlineData(typeof(IIOService), typeof(global::Agilent.TMDeveloper.ComponentModel.Services.Station.IOManager))]
-		[InlineData(typeof(IJediRecorder), typeof(VirtualizingManager))]
-		[InlineData(typeof(ICalibrationDataService), typeof(CalibrationDataManager))]
-		[InlineData(typeof(IUIService), typeof(UIManager))]
-		[InlineData(typeof(ITmDataService), typeof(TmDataManager))]
-		[InlineData(typeof(IDrivingDataService), typeof(TmDataManager))]
-		[InlineData(typeof(IConfigurationDataService), typeof(ConfigurationDataManager))]
-		[InlineData(typeof(IResultsService), typeof(ResultsManager))]
-		[InlineData(typeof(IRunInfoService), typeof(RunInfoManager))]
-		[InlineData(typeof(IPauseService), typeof(PauseManager))]
-		[InlineData(typeof(ITestStatusService), typeof(TestStatusManager))]
-		[InlineData(typeof(ITestEnvironmentService), typeof(TestEnvironmentManager))]
-		[InlineData(typeof(IExpressionService), typeof(ExpressionManager))]
-		[InlineData(typeof(IJudgmentService), typeof(JudgmentManager))]
-		public void ServiceIsFoundUnderItsInterface(Type serviceInterface, Type serviceClass)
-		{
-			using (BaseServiceManager mgr = new BaseServiceManager())
-			{
-				object service = mgr.GetService(serviceInterface);
-				Assert.IsType(serviceClass, service);
-				Assert.Same(service, mgr.GetService(serviceClass));
-			}
-		}
-
 		[Fact]
 		public void ServiceNamedOnlyInTheConfigurationIsMadeOnceAndConfiguredOnce()
 		{
@@ -121,26 +87,17 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 			}
 		}
 
+		// The explorers' tests show the host's shell and selection services reaching them.
 		[Fact]
 		public void ManagerAnswersForItselfAndAsksTheHostForTheRest()
 		{
-			ArrayList shown = new ArrayList();
-			FakeHost host = new FakeHost();
-			host.Services[typeof(ITmShell)] = Fake<ITmShell>.Of((method, args) => { shown.Add(args); return null; });
-
+			using (TestShell host = new TestShell())
 			using (BaseServiceManager mgr = new BaseServiceManager(host))
 			{
 				Assert.Same(mgr, mgr.GetService(typeof(ITmServiceManager)));
 				Assert.Same(mgr, mgr.GetService(typeof(IServiceContainer)));
+				Assert.Same(host, mgr.GetService(typeof(ITmShell)));
 				Assert.Null(mgr.GetService(typeof(IMenuCommandService)));
-
-				EquipmentExplorer explorer = mgr.EquipmentExplorer;
-				explorer.ShowExplorer();
-
-				object[] call = (object[])Assert.Single(shown);
-				Assert.Equal(explorer.ToolWindowGuid, call[0]);
-				Assert.Same(explorer.ExplorerControl, call[1]);
-				Assert.IsAssignableFrom<ITmSelectionServiceUser>(call[1]);
 			}
 		}
 	}

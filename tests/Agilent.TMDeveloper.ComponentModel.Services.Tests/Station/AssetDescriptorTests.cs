@@ -22,7 +22,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void AssetDescriptorIsCreatedOnceForItsEquipment()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				IAssetDescriptorService descriptors = host.Service<IAssetDescriptorService>();
 				Dmm34401Descriptor dmm = Assert.IsType<Dmm34401Descriptor>(descriptors.GetAssetDescriptor(null, "Dmm", typeof(AssetDescriptor)));
@@ -45,7 +45,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void AssetDescriptorThatCannotBeHadIsRefused(string name, Type expectedType)
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				IAssetDescriptorService descriptors = host.Service<IAssetDescriptorService>();
 				AssetResourceAcquisitionException error = Assert.Throws<AssetResourceAcquisitionException>(

@@ -15,7 +15,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void InformationIsReadAndWrittenByEquipmentOrSessionName()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				IAssetInformationService information = host.Service<IAssetInformationService>();
 				Assert.True(information.Contains("Dmm"));

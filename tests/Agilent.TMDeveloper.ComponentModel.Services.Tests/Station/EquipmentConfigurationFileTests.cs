@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Threading;
 using Agilent.TMDeveloper.ComponentModel.Exceptions;
 using Agilent.TMDeveloper.ComponentModel.Services.Station;
@@ -19,7 +20,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				string file = EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample);
+				string file = SampleEquipment.Write(folder["equipment.xml"]);
 				string saved;
 				using (EquipmentHost host = new EquipmentHost(file))
 				{
@@ -51,12 +52,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 					host.Equipment.Save(host.Adapter);
 					Assert.False(configuration.IsDirty);
 					Assert.Empty(host.Adapter.GetErrors());
-					saved = EquipmentHost.Describe(configuration);
+					saved = Describe(configuration);
 				}
 
 				using (EquipmentHost host = new EquipmentHost(file))
 				{
-					Assert.Equal(saved, EquipmentHost.Describe(host.Configuration));
+					Assert.Equal(saved, Describe(host.Configuration));
 					Assert.Contains("Oscilloscope|", saved);
 					Assert.Contains("VisaResourceName=TCPIP0::dmm::inst0::INSTR", saved);
 				}
@@ -79,8 +80,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				string file = EquipmentHost.WriteFile(folder["equipment.xml"],
-					EquipmentHost.Sample.Replace("</Assets>", extraEquipment + "</Assets>"));
+				string file = EquipmentFile.Write(folder["equipment.xml"],
+					SampleEquipment.Xml.Replace("</Assets>", extraEquipment + "</Assets>"));
 				using (EquipmentHost host = new EquipmentHost(file))
 				{
 					host.Equipment.Refresh(host.Adapter, false);
@@ -107,7 +108,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 					host.Equipment.EnableServiceExceptions = false;
 					host.Equipment.Refresh(host.Adapter);
 					Assert.Empty(host.Configuration.Assets);
-					host.Call("AddAssetInfo", host.Configuration);
+					NonPublic.Call(host.Equipment, "AddAssetInfo", host.Configuration);
 					host.Equipment.SaveAll(true);
 				}
 				using (EquipmentHost host = new EquipmentHost(file))
@@ -124,7 +125,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				string file = EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample);
+				string file = SampleEquipment.Write(folder["equipment.xml"]);
 				using (EquipmentHost host = new EquipmentHost(file))
 				{
 					int asked = 0;
@@ -154,7 +155,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				string file = EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample);
+				string file = SampleEquipment.Write(folder["equipment.xml"]);
 				using (EquipmentHost host = new EquipmentHost(file))
 				{
 					host.Equipment.AutoSave = autoSave;
@@ -171,7 +172,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 			using (TempFolder folder = new TempFolder())
 			using (ManualResetEvent changed = new ManualResetEvent(false))
 			{
-				string file = EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample);
+				string file = SampleEquipment.Write(folder["equipment.xml"]);
 				using (EquipmentHost host = new EquipmentHost(file))
 				{
 					Assert.NotNull(host.Configuration.Assets["Scope"]);
@@ -181,7 +182,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 						changed.Set();
 					};
 
-					EquipmentHost.WriteFile(file, EquipmentHost.Sample.Replace("<AcquisitionName>Scope<", "<AcquisitionName>Oscilloscope<"));
+					EquipmentFile.Write(file, SampleEquipment.Xml.Replace("<AcquisitionName>Scope<", "<AcquisitionName>Oscilloscope<"));
 					Assert.True(changed.WaitOne(30000), "AdapterDataChanged was not raised.");
 
 					host.Equipment.RefreshAll(true);
@@ -189,6 +190,34 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 					Assert.NotNull(host.Configuration.Assets["Oscilloscope"]);
 				}
 			}
+		}
+
+		/// <summary>Every value of a configuration that its file holds, one line each.</summary>
+		private static string Describe(ConfigurationInfo configuration)
+		{
+			StringBuilder text = new StringBuilder();
+			foreach (AssetInfo asset in configuration.Assets)
+			{
+				ManufacturerInformation m = asset.ManufacturerInformation;
+				text.AppendLine(string.Join("|", asset.AcquisitionName, asset.Availability, asset.DetectedVisaResourceName,
+					m.Manufacturer, m.Model, m.Serial, m.Options, m.FirmwareVersion, m.HardwareRevision, m.AbbreviatedManufacturer,
+					m.BrandingName, m.Description, asset.CalibrationStatus.ExpirationDate.ToString("u"),
+					asset.CalibrationStatus.CalibrationTraceIdentitify, asset.TrackingInformation.TrackingIdentity));
+				foreach (AssetDescriptorHolder holder in asset.AssetDescriptorHolders)
+				{
+					text.AppendLine("  descriptor " + holder.AssetDescriptorType.FullName + ", " + holder.AssetDescriptorType.AssemblyName);
+				}
+				foreach (DriverSessionInfo session in asset.Sessions)
+				{
+					text.AppendLine("  session " + session.AcquisitionName + " " + session.DriverSessionConfiguration.GetType().Name);
+					foreach (System.ComponentModel.PropertyDescriptor property in
+						System.ComponentModel.TypeDescriptor.GetProperties(session.DriverSessionConfiguration))
+					{
+						text.AppendLine("    " + property.Name + "=" + property.Converter.ConvertToInvariantString(property.GetValue(session.DriverSessionConfiguration)));
+					}
+				}
+			}
+			return text.ToString();
 		}
 	}
 }

@@ -19,7 +19,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void AddedEquipmentSessionsAndDescriptorsGetUniqueNamesAndRaiseDomChanged()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample
+			using (EquipmentHost host = new EquipmentHost(EquipmentFile.Write(folder["equipment.xml"], SampleEquipment.Xml
 				.Replace("<AcquisitionName>Scope<", "<AcquisitionName>Equipment<")
 				.Replace("<AcquisitionName>ScopeDirect<", "<AcquisitionName>DriverSession<"))))
 			{
@@ -28,20 +28,20 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 				int changes = 0;
 				host.Equipment.DomChanged += delegate { changes++; };
 
-				host.Call("AddAssetInfo", configuration);
-				host.Call("AddAssetInfo", configuration);
+				NonPublic.Call(host.Equipment, "AddAssetInfo", configuration);
+				NonPublic.Call(host.Equipment, "AddAssetInfo", configuration);
 				Assert.Equal(2, changes);
 				AssetInfo added = configuration.Assets["Equipment1"];
 				Assert.NotNull(configuration.Assets["Equipment0"]);
 
-				host.Call("AddSessionInfo", added, new TypeInformation(typeof(VisaIO)));
-				host.Call("AddSessionInfo", dmm, new TypeInformation(typeof(DirectIO)));
+				NonPublic.Call(host.Equipment, "AddSessionInfo", added, new TypeInformation(typeof(VisaIO)));
+				NonPublic.Call(host.Equipment, "AddSessionInfo", dmm, new TypeInformation(typeof(DirectIO)));
 				Assert.Equal(4, changes);
 				Assert.Equal(new VisaIOSessionConfiguration("", "", false, 3000, 3000), added.Sessions["DriverSession0"].DriverSessionConfiguration);
 				Assert.Equal(new DirectIOSessionConfiguration("", "GPIB0::7::INSTR", false, 3000, 3000),
 					dmm.Sessions["DriverSession1"].DriverSessionConfiguration);
 
-				host.Call("AddAssetDescriptorHolder", added, new TypeInformation(typeof(AssetDescriptor)));
+				NonPublic.Call(host.Equipment, "AddAssetDescriptorHolder", added, new TypeInformation(typeof(AssetDescriptor)));
 				Assert.Equal(5, changes);
 				Assert.Equal(typeof(AssetDescriptor).FullName, added.AssetDescriptorHolders[0].AssetDescriptorType.FullName);
 				Assert.True(configuration.IsDirty);
@@ -52,11 +52,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void SessionForADriverTypeNoTechnologySupportsIsRefused()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				AssetInfo dmm = host.Configuration.Assets["Dmm"];
 				ServiceException error = Assert.Throws<ServiceException>(
-					() => host.Call("AddSessionInfo", dmm, new TypeInformation(typeof(Uri))));
+					() => NonPublic.Call(host.Equipment, "AddSessionInfo", dmm, new TypeInformation(typeof(Uri))));
 				Assert.Contains(typeof(Uri).FullName, error.Message);
 				Assert.Single(dmm.Sessions);
 			}
@@ -72,7 +72,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void RenamingToANameThatIsTakenOrInvalidIsRefused(string item, string name, Type refusal)
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				AssetInfo scope = host.Configuration.Assets["Scope"];
 				Exception error = item == "Scope"
@@ -89,7 +89,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void RemovedEquipmentSessionsAndDescriptorsAreNoLongerFound()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				IAssetDescriptorService descriptors = host.Service<IAssetDescriptorService>();
 				IAssetInformationService information = host.Service<IAssetInformationService>();
@@ -98,17 +98,17 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 				int changes = 0;
 				host.Equipment.DomChanged += delegate { changes++; };
 
-				host.Call("Remove", dmm.AssetDescriptorHolders[0]);
+				NonPublic.Call(host.Equipment, "Remove", dmm.AssetDescriptorHolders[0]);
 				Assert.Empty(dmm.AssetDescriptorHolders);
 				object plain = descriptors.GetAssetDescriptor(null, "Dmm", typeof(AssetDescriptor));
 				Assert.NotSame(descriptor, plain);
 				Assert.IsType<AssetDescriptor>(plain);
 
-				host.Call("Remove", host.Configuration.Assets["Scope"].Sessions["ScopeDirect"]);
+				NonPublic.Call(host.Equipment, "Remove", host.Configuration.Assets["Scope"].Sessions["ScopeDirect"]);
 				Assert.Throws<SessionConfigurationNotFoundException>(
 					() => host.Service<IDriverSessionService>().GetSessionConfiguration(null, "ScopeDirect"));
 
-				host.Call("Remove", dmm);
+				NonPublic.Call(host.Equipment, "Remove", dmm);
 				Assert.False(information.Contains("Dmm"));
 				Assert.False(information.Contains("DmmIO"));
 				Assert.True(information.Contains("Scope"));

@@ -16,7 +16,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void SessionConfigurationIsFoundByName()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				DriverSessionConfiguration session = host.Service<IDriverSessionService>().GetSessionConfiguration(null, "ScopeDirect");
 				Assert.Same(host.Configuration.Assets["Scope"].Sessions["ScopeDirect"].DriverSessionConfiguration, session);
@@ -33,7 +33,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 					"<NameRedirection><ResourceKind>DriverType</ResourceKind><Name>Meter</Name><RedirectedName>DmmIO</RedirectedName></NameRedirection>" +
 					"<NameRedirection><ResourceKind>AssetDescriptor</ResourceKind><Name>Meter</Name><RedirectedName>Dmm</RedirectedName></NameRedirection>" +
 					"</ResourceNameRedirection>");
-				using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample),
+				using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"]),
 					"<ResourceNameManager><Adapters kind='AdapterCollection'><Default><NameRedirectionFile>" + folder["names.xml"] +
 					"</NameRedirectionFile></Default></Adapters></ResourceNameManager>"))
 				{
@@ -50,7 +50,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void PreAcquisitionHandlerCanSupplyOrRenameTheSession()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				DriverSessionConfiguration simulated = new VisaIOSessionConfiguration("Simulated", "GPIB0::9::INSTR", false, 100, 100);
 				host.Equipment.PreSessionConfigurationAcquisition += delegate(object sender, ResourceRequestEventArgs e)
@@ -70,7 +70,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void PostAcquisitionHandlerCanRedirectAndRetry()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				int calls = 0;
 				host.Equipment.PostSessionConfigurationAcquisition += delegate(object sender, ResourceRequestEventArgs e)
@@ -93,7 +93,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		{
 			using (TempFolder folder = new TempFolder())
 			{
-				string file = EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample);
+				string file = SampleEquipment.Write(folder["equipment.xml"]);
 				using (EquipmentHost host = new EquipmentHost(file))
 				{
 					IDriverSessionService sessions = host.Service<IDriverSessionService>();

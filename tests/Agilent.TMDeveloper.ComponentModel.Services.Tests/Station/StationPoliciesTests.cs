@@ -17,7 +17,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 		public void PoliciesAreReadFromTheConfigurationData()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample),
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"]),
 				"<ConfigurationDataManager><Adapters kind='AdapterCollection'><Default><Filename>" + folder["configuration.xml"] +
 				"</Filename></Default></Adapters></ConfigurationDataManager>"))
 			{

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Agilent.TMDeveloper.ComponentModel.Services.Station;
-using Agilent.TMDeveloper.ComponentModel.Services.Tests.Components;
 using Agilent.TMDeveloper.ComponentModel.Utility;
 using Xunit;
 
@@ -46,7 +45,7 @@ namespace Acme
 		public void TypesAreSuggestedFromTheCatalogByTheModelOfTheEquipment()
 		{
 			using (TempFolder folder = new TempFolder())
-			using (EquipmentHost host = new EquipmentHost(EquipmentHost.WriteFile(folder["equipment.xml"], EquipmentHost.Sample)))
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
 			{
 				ComponentAssembly.Compile(Path.Combine(folder.Path, "Acme" + Guid.NewGuid().ToString("N") + ".dll"), Catalog);
 				ComponentAssembly.Catalog(host.Services, folder.Path).Refresh();
@@ -54,15 +53,15 @@ namespace Acme
 
 				Assert.Contains("IVI-COM", (string[])typeof(EquipmentManager).GetProperty("DriverTechnologyNames",
 					BindingFlags.Instance | BindingFlags.NonPublic).GetValue(host.Equipment, null));
-				Assert.Equal(new string[] { "Meter34401", "Scope2024" }, Names(host.Call("GetDriverTypes", "IVI-COM")));
-				Assert.Equal(new string[] { "Meter34401Descriptor", "Scope2024Descriptor" }, Names(host.Call("GetAssetDescriptorTypes")));
-				Assert.Equal(new string[] { "Meter34401" }, Names(host.Call("GetPlausibleDriverTypes", dmm)));
-				Assert.Equal(new string[] { "AssetDescriptor", "Meter34401Descriptor" }, Names(host.Call("GetPlausibleAssetTypes", dmm)));
+				Assert.Equal(new string[] { "Meter34401", "Scope2024" }, Names(NonPublic.Call(host.Equipment, "GetDriverTypes", "IVI-COM")));
+				Assert.Equal(new string[] { "Meter34401Descriptor", "Scope2024Descriptor" }, Names(NonPublic.Call(host.Equipment, "GetAssetDescriptorTypes")));
+				Assert.Equal(new string[] { "Meter34401" }, Names(NonPublic.Call(host.Equipment, "GetPlausibleDriverTypes", dmm)));
+				Assert.Equal(new string[] { "AssetDescriptor", "Meter34401Descriptor" }, Names(NonPublic.Call(host.Equipment, "GetPlausibleAssetTypes", dmm)));
 
-				object meter = ((Array)host.Call("GetPlausibleDriverTypes", dmm)).GetValue(0);
+				object meter = ((Array)NonPublic.Call(host.Equipment, "GetPlausibleDriverTypes", dmm)).GetValue(0);
 				Assert.Equal("IVI-COM", meter.GetType().GetProperty("TechnologyData", BindingFlags.Instance | BindingFlags.NonPublic)
-					.GetValue(host.Call("GetTypeHolder", Type(meter)), null));
-				host.Call("AddSessionInfo", dmm, Type(meter));
+					.GetValue(NonPublic.Call(host.Equipment, "GetTypeHolder", Type(meter)), null));
+				NonPublic.Call(host.Equipment, "AddSessionInfo", dmm, Type(meter));
 				DriverSessionConfiguration session = dmm.Sessions["DriverSession0"].DriverSessionConfiguration;
 				Assert.IsType<IviComSessionConfiguration>(session);
 				Assert.Equal(Type(meter), session.DriverType);

@@ -1,23 +1,9 @@
 using System;
-using System.Collections;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 
 namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 {
-	/// <summary>
-	/// The parent service provider a host hands to the service manager: the services put in it.
-	/// </summary>
-	internal sealed class FakeHost : IServiceProvider
-	{
-		public readonly Hashtable Services = new Hashtable();
-
-		public object GetService(Type serviceType)
-		{
-			return Services[serviceType];
-		}
-	}
-
 	/// <summary>
 	/// Stands in for an interface of the host: each call is answered by a function of the method name and arguments.
 	/// </summary>

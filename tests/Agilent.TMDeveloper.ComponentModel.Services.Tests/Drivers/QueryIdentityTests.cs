@@ -7,15 +7,15 @@ using Xunit;
 namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Drivers
 {
 	/// <summary>
-	/// Job: find instruments by VISA search expression (EquipmentManager.FindInstruments, as the Equipment Explorer
-	/// asks for it) and query their identity with *IDN? (QueryIdentity, with and without updating the manufacturer
-	/// information).
+	/// Querying the identity of instruments with *IDN? (EquipmentExplorer.QueryIdentity) without updating the
+	/// manufacturer information, and of an absent instrument; finding them and querying with updating are the
+	/// Equipment Explorer's job (Explorers.EquipmentExplorerTests).
 	/// </summary>
-	public class FindAndIdentifyInstrumentsTests
+	public class QueryIdentityTests
 	{
 		private static StationHost CreateHost()
 		{
-			return new StationHost(StationHost.Session("DmmIO", typeof(VisaIOSessionConfiguration), StationHost.Dmm, StationHost.IO));
+			return new StationHost(EquipmentFile.Session("DmmIO", typeof(VisaIOSessionConfiguration), StationHost.Dmm, EquipmentFile.IO));
 		}
 
 		/// <summary>Runs an operation of the equipment service and waits until it completes.</summary>
@@ -31,41 +31,25 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Drivers
 			}
 		}
 
+		/// <summary>
+		/// Asked without updating (the query of the Equipment Explorer's menus that do not update), the answer is kept
+		/// and the manufacturer information left as it was.
+		/// </summary>
 		[Fact]
-		public void FindInstrumentsDetectsConfiguredEquipmentAndCreatesEquipmentForTheOthers()
+		public void QueryIdentityWithoutUpdateKeepsTheAnswerOnly()
 		{
 			using (StationHost host = CreateHost())
 			{
 				EquipmentExplorer explorer = (EquipmentExplorer)host.Services.GetService(typeof(EquipmentExplorer));
-				AssetInfo dmm = host.Asset("Dmm"); // the explorer shows the equipment before one can find more
-				RunOperation(host, () => explorer.FindInstruments(host.Configuration, "?*INSTR"));
-
-				Assert.Equal(2, host.Configuration.Assets.Count);
-				Assert.Equal(DetectedStatus.Detected, dmm.DetectedStatus);
-				Assert.Equal(VisaAddress.TryParse(StationHost.Dmm), dmm.DetectedVisaResourceName);
-				AssetInfo scope = host.Configuration.Assets[1];
-				Assert.Equal(DetectedStatus.Detected, scope.DetectedStatus);
-				Assert.Equal(VisaAddress.TryParse(StationHost.Scope), scope.DetectedVisaResourceName);
-			}
-		}
-
-		[Theory]
-		[InlineData(true)]
-		[InlineData(false)]
-		public void QueryIdentityFillsTheManufacturerInformationWhenAskedToUpdate(bool update)
-		{
-			using (StationHost host = CreateHost())
-			{
-				EquipmentExplorer explorer = (EquipmentExplorer)host.Services.GetService(typeof(EquipmentExplorer));
-				AssetInfo dmm = host.Asset("Dmm");
-				RunOperation(host, () => explorer.QueryIdentity(new AssetInfo[] { dmm }, new VisaAddress[] { VisaAddress.TryParse(StationHost.Dmm) }, update));
+				AssetInfo dmm = host.Configuration.Assets["Dmm"];
+				RunOperation(host, () => explorer.QueryIdentity(new AssetInfo[] { dmm }, new VisaAddress[] { VisaAddress.TryParse(StationHost.Dmm) }, false));
 
 				DriverSessionInfo session = dmm.Sessions[0];
 				Assert.Equal(QueryStatus.Success, session.QueryStatus);
 				Assert.Equal(StationHost.DmmIdentity, session.QueryResponse);
-				Assert.Equal(update ? "Agilent Technologies" : "", dmm.ManufacturerInformation.Manufacturer);
-				Assert.Equal(update ? "34401A" : "", dmm.ManufacturerInformation.Model);
-				Assert.Equal(update ? "MY41012345" : "", dmm.ManufacturerInformation.Serial);
+				Assert.Equal("", dmm.ManufacturerInformation.Manufacturer);
+				Assert.Equal("", dmm.ManufacturerInformation.Model);
+				Assert.Equal("", dmm.ManufacturerInformation.Serial);
 			}
 		}
 
@@ -75,7 +59,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Drivers
 			using (StationHost host = CreateHost())
 			{
 				EquipmentExplorer explorer = (EquipmentExplorer)host.Services.GetService(typeof(EquipmentExplorer));
-				AssetInfo dmm = host.Asset("Dmm");
+				AssetInfo dmm = host.Configuration.Assets["Dmm"];
 				dmm.DetectedVisaResourceName = VisaAddress.TryParse(StationHost.Absent);
 				RunOperation(host, () => explorer.QueryIdentity(new AssetInfo[] { dmm }, new VisaAddress[] { dmm.DetectedVisaResourceName }, true));
 
