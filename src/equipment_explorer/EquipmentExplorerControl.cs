@@ -1465,6 +1465,13 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 
         private void m_EquipmentExplorer_ExternalDataChanged(object sender, EventArgs e)
         {
+            if (InvokeRequired)
+            {
+                // A file watcher raises this on a pool thread: prompt and refresh on the control's thread, as SetView does.
+                Invoke(new EventHandler(m_EquipmentExplorer_ExternalDataChanged), new object[]{sender, e});
+                return;
+            }
+
             Station.EquipmentConfigurationAdapter adapter = sender as Station.EquipmentConfigurationAdapter;
             if (adapter != null)
             {

@@ -13,9 +13,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests
 	internal static class Dialogs
 	{
 		/// <summary>
-		/// Acts on the first visible dialog of the type that matches; the action must close it. An action that fails
-		/// closes the dialog, and its exception is thrown when the object returned is disposed, which also stops
-		/// waiting.
+		/// Acts on each visible dialog of the type that matches, once, until the object returned is disposed; the action
+		/// must close it. An action that fails closes the dialog, and its exception is thrown at disposal, which also
+		/// closes a matching dialog still open, so that no test leaves one open.
 		/// </summary>
 		public static IDisposable WhenShown<T>(Func<T, bool> isIt, Action<T> act) where T : Form
 		{
@@ -70,35 +70,44 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests
 		private sealed class Answer<T> : IDisposable where T : Form
 		{
 			private readonly Timer m_Timer = new Timer();
+			private readonly Func<T, bool> m_IsIt;
+			private readonly HashSet<T> m_Answered = new HashSet<T>();
 			private Exception m_Failure;
 
 			public Answer(Func<T, bool> isIt, Action<T> act)
 			{
+				m_IsIt = isIt;
 				m_Timer.Interval = 50;
 				m_Timer.Tick += delegate
 				{
-					T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(form => form.Visible && isIt(form));
-					if (dialog == null)
+					foreach (T dialog in Shown().Where(m_Answered.Add).ToArray())
 					{
-						return;
-					}
-					m_Timer.Stop();
-					try
-					{
-						act(dialog);
-					}
-					catch (Exception e)
-					{
-						m_Failure = e;
-						dialog.Close();
+						try
+						{
+							act(dialog);
+						}
+						catch (Exception e)
+						{
+							m_Failure = m_Failure ?? e;
+							dialog.Close();
+						}
 					}
 				};
 				m_Timer.Start();
 			}
 
+			private IEnumerable<T> Shown()
+			{
+				return Application.OpenForms.OfType<T>().Where(form => form.Visible && m_IsIt(form));
+			}
+
 			public void Dispose()
 			{
 				m_Timer.Dispose();
+				foreach (T dialog in Shown().ToArray())
+				{
+					dialog.Close();
+				}
 				if (m_Failure != null)
 				{
 					ExceptionDispatchInfo.Capture(m_Failure).Throw();

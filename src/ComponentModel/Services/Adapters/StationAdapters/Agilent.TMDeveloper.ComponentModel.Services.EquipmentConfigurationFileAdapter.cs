@@ -286,15 +286,24 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 
 		private void HandleFileChanged(object source, FileSystemEventArgs e)
 		{
-			m_IsHandlingFileChanged = true;
+			lock (this)
+			{
+				// Mono raises each event of one change on its own thread: the first replaces the watcher, the rest are stale.
+				if (source != m_FileWatcher)
+				{
+					return;
+				}
 
-			UnsubscribeFileChangeEvents();
+				m_IsHandlingFileChanged = true;
+
+				UnsubscribeFileChangeEvents();
+
+				m_IsHandlingFileChanged = false;
+
+				SubscribeFileChangeEvents();
+			}
 
 			OnDataChanged(EventArgs.Empty);
-
-			m_IsHandlingFileChanged = false;
-
-			SubscribeFileChangeEvents();
 		}
 
 		private string GetDirectory()
