@@ -18,7 +18,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 		static readonly TimeSpan Generous = TimeSpan.FromSeconds(60);
 
 		[Fact]
-		public void An_assembly_dropped_into_the_watched_folder_appears_and_leaves_when_deleted()
+		public void Assemblies_copied_into_the_watched_folder_appear_and_leave_when_deleted()
 		{
 			KeepingTraceListeners(delegate
 			{
@@ -29,13 +29,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 					ComponentManager manager = ComponentAssembly.Catalog(services, components);
 					manager.Refresh();
 
-					string dropped = Drop(manager, folder, components);
-					Assert.Equal(6, ComponentParts.Rows(manager, null).Count);
+					string[] copied = Copy(manager, folder, components, 2);
 
 					AutoResetEvent changed = Changed(manager);
-					File.Delete(dropped);
+					File.Delete(copied[0]);
 					Assert.True(changed.WaitOne(Generous));
-					Assert.Empty(ComponentParts.Rows(manager, null));
+					Assert.Equal(6, ComponentParts.Rows(manager, null).Count);
 				}
 			});
 		}
@@ -56,9 +55,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 						ComponentManager manager = ComponentAssembly.Catalog(services, "components");
 						manager.Refresh();
 
-						Drop(manager, folder, folder["components"]);
-
-						Assert.Equal(6, ComponentParts.Rows(manager, null).Count);
+						Copy(manager, folder, folder["components"], 1);
 					}
 				});
 			}
@@ -69,16 +66,21 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 		}
 
 		/// <summary>
-		/// Compiles the parts beside the folder and moves them in whole; returns once the catalog has changed.
+		/// Compiles copies of the parts beside the folder and copies them in, as a user or an installer does; returns
+		/// once the catalog lists them all.
 		/// </summary>
-		static string Drop(ComponentManager manager, TempFolder folder, string components)
+		static string[] Copy(ComponentManager manager, TempFolder folder, string components, int count)
 		{
-			string compiled = ComponentParts.Compile(Directory.CreateDirectory(folder["staging"]).FullName);
-			string dropped = Path.Combine(components, Path.GetFileName(compiled));
+			string staging = Directory.CreateDirectory(folder["staging"]).FullName;
+			string[] compiled = Enumerable.Range(0, count).Select(i => ComponentParts.Compile(staging)).ToArray();
 			AutoResetEvent changed = Changed(manager);
-			File.Move(compiled, dropped);
-			Assert.True(changed.WaitOne(Generous));
-			return dropped;
+			string[] copied = compiled.Select(file => Path.Combine(components, Path.GetFileName(file))).ToArray();
+			for (int i = 0; i < count; i++)
+				File.Copy(compiled[i], copied[i]);
+			while (ComponentParts.Rows(manager, null).Count < 6 * count)
+				Assert.True(changed.WaitOne(Generous), "Timed out waiting for the copied assemblies");
+			Assert.Equal(6 * count, ComponentParts.Rows(manager, null).Count);
+			return copied;
 		}
 
 		static AutoResetEvent Changed(ComponentManager manager)

@@ -81,9 +81,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 			{
 				// the component domain loads the library from the current folder
 				Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-				using (BaseServiceManager services = new BaseServiceManager())
+				using (TempFolder folder = new TempFolder())
 				{
-					ComponentManager manager = (ComponentManager)services.GetService(typeof(ComponentManager));
+					BaseServiceManager services = new BaseServiceManager();
+					ComponentManager manager = ComponentAssembly.Catalog(services, folder.Path);
+					Func<bool> managerDisposed = Disposal(manager);
+					manager.Refresh();
 					TmComponent sequence = new TmComponent();
 					sequence.Locator = "/Sequence";
 
@@ -96,6 +99,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 					Assert.NotSame(domain, manager.ComponentApplicationDomain);
 					// the old domain is gone (.NET says AppDomainUnloadedException, Mono RemotingException)
 					Assert.ThrowsAny<SystemException>(() => component.Locator);
+
+					// the results manager passes over the log registrar of the catalog's unloaded loader domain
+					services.Dispose();
+					Assert.True(managerDisposed());
 				}
 			}
 			finally
@@ -104,7 +111,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Components
 			}
 		}
 
-		static Func<bool> Disposal(TmComponent component)
+		static Func<bool> Disposal(IComponent component)
 		{
 			bool disposed = false;
 			component.Disposed += delegate { disposed = true; };

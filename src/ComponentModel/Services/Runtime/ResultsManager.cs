@@ -2075,6 +2075,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                     {
                         // the domain (e.g. a component adapter's loader domain) is gone, and its listener with it
                     }
+                    catch (System.Runtime.Remoting.RemotingException)
+                    {
+                        // the same under Mono: the registrar's server in the unloaded domain is gone
+                    }
                 }
             }
         }

@@ -140,31 +140,36 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         private System.Data.DataSet GetList(System.IO.FileInfo afile)
         {
             System.Data.DataSet dataset = null;
-            try
+            // One scan at a time: a file watcher's events come at once on several threads, and a scan must not
+            // see the loader domain of another scan unloaded.
+            lock (this)
             {
-                string domainName = string.Format("Domain-{0}", this.AdapterName);
-                // Will search and parse assemblies in their own AppDomain using Loader class.
-                Loader l = CreateLoader(domainName);
-
-                // Crawl and search.
-                ComponentFSCrawler crawler = new ComponentFSCrawler();
-
-                if (afile == null)
+                try
                 {
-                    crawler.GetComponentList(CheckGac(m_directories), m_extensions, m_exclusions, l, Analyzers);
-                }
-                else
-                {
-                    crawler.GetComponentList(afile, l, Analyzers);
-                }
+                    string domainName = string.Format("Domain-{0}", this.AdapterName);
+                    // Will search and parse assemblies in their own AppDomain using Loader class.
+                    Loader l = CreateLoader(domainName);
 
-                // Retrieve results from the Loader class and stash in a dataset.
-                dataset = l.GetList();
-            }
-            finally
-            {
-                // Close the AppDomain used to parse assemblies.
-                CloseLoader();
+                    // Crawl and search.
+                    ComponentFSCrawler crawler = new ComponentFSCrawler();
+
+                    if (afile == null)
+                    {
+                        crawler.GetComponentList(CheckGac(m_directories), m_extensions, m_exclusions, l, Analyzers);
+                    }
+                    else
+                    {
+                        crawler.GetComponentList(afile, l, Analyzers);
+                    }
+
+                    // Retrieve results from the Loader class and stash in a dataset.
+                    dataset = l.GetList();
+                }
+                finally
+                {
+                    // Close the AppDomain used to parse assemblies.
+                    CloseLoader();
+                }
             }
 
             TagDataWithAdapterName(dataset);
