@@ -101,6 +101,24 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
 			"</TMDeveloperConfigurationDataService>\n";
 
 		[Fact]
+		public void AStringWithMarkupCharactersIsStoredAndReadBackAsText()
+		{
+			using (ConfigurationHost c = new ConfigurationHost())
+			using (ConfigurationHost other = new ConfigurationHost())
+			{
+				c.Manager.SetData(null, "Station/Lab", "R&D <lab>");
+				c.Manager.SetData(null, "Station/Site", "North");
+				c.Manager.SetData(null, "Station/Site", "Q&A <site>");
+				c.Manager.Flush();
+
+				other.Adapter.Filename = c.File;
+				Assert.Equal("R&D <lab>", other.Service.GetData(null, "Station/Lab", ""));
+				Assert.Equal("Q&A <site>", other.Service.GetData(null, "Station/Site", ""));
+				Assert.Equal("R&D <lab>", other.Manager.ListData(null, "Station")["Station/Lab"]);
+			}
+		}
+
+		[Fact]
 		public void AHandWrittenFileIsReadByKeyAndAsAPolicy()
 		{
 			using (ConfigurationHost c = new ConfigurationHost())

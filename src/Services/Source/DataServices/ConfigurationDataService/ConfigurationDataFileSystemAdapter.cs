@@ -449,7 +449,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                 {
                     string[] res = new string[2];
                     res[0] = clsList["type"].Value.Trim();
-                    res[1] = startNode.InnerXml.Trim();
+                    res[1] = startNode.InnerText.Trim();
                     if (TmTraceSwitch.DataSwitch.TraceInfo3)
                         Trace.Write(
                             new TmTraceEntry
@@ -560,7 +560,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                 {
                     string[] res = new string[2];
                     res[0] = clsList["type"].Value.Trim();
-                    res[1] = startNode.InnerXml.Trim();
+                    res[1] = startNode.InnerText.Trim();
 
                     if (TmTraceSwitch.DataSwitch.TraceInfo3)
                         Trace.Write(
@@ -741,7 +741,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
 
                 string valueString = ResultsManager.ToXmlString(value); // Get the string representation of the Value.
-                valueNode.InnerXml = valueString; // Set the Value in the node.
+                valueNode.InnerText = valueString; // Set the Value in the node.
 
                 m_isDirty = true;
 
@@ -812,7 +812,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             if (startNode.Name != "value")
                 RecurseListData(nodeStack, startNode.FirstChild, dataList);
             else
-                AddKey(nodeStack, startNode.InnerXml, dataList);
+                AddKey(nodeStack, startNode.InnerText, dataList);
 
             if (nodeStack.Count != 0)
                 nodeStack.Pop();
@@ -909,7 +909,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                 {
                     // Modify the value of the node
                     string valueString = ResultsManager.ToXmlString(value);
-                    startNode.InnerXml = valueString;
+                    startNode.InnerText = valueString;
 
                     m_isDirty = true;
                     if (TmTraceSwitch.DataSwitch.TraceInfo3)
