@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using Agilent.TMDeveloper.ComponentModel.Services.Data;
 using Agilent.TMDeveloper.ComponentModel.Services.Runtime;
@@ -85,6 +87,68 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 
 				Assert.Null(manager.GetValue("/Test2/Outcome"));
 				Assert.Equal(string.Empty, manager.GetValue("/Test3/Outcome"));
+			}
+		}
+
+		/// <summary>The leaf values under a field, by their paths; a walk that does not end fails.</summary>
+		private static IEnumerable<string> Leaves(ResultField field, string path, int depth = 0)
+		{
+			Assert.True(depth < 8, "The walk does not end at " + path);
+			if (!field.HasChildren)
+			{
+				return new[] { path + "=" + field.FormattedValue };
+			}
+			return field.ChildFields.SelectMany(child => Leaves(child, path + "/" + child.Name, depth + 1)).ToList();
+		}
+
+		[Fact]
+		public void AFailingTestsTableWithARowWithoutInnerRowsAndAnInnerTableOfOneRowIsPublishedWalkedAndDescribed()
+		{
+			using (RuntimeHost host = new RuntimeHost())
+			{
+				IResultsService results = host.Get<IResultsService>();
+				ITestStatusService status = host.Get<ITestStatusService>();
+				ResultsManager manager = host.Get<ResultsManager>();
+				host.Record(storeItems: true);
+				string description = null;
+				host.WhenShown<PauseOnFailDialog>(dialog =>
+				{
+					description = Dialogs.Find<TextBox>(dialog, "failLabel").Text;
+					Dialogs.Find<Button>(dialog, "continueButton").PerformClick();
+				});
+
+				// Rows 0 and 1 of the sweep hold two and one inner points, row 2 none; each level is published.
+				results.Open(host.Test, "SweepTest", "Test", null);
+				results.Open(host.Test, "Sweep", "Sweep", null);
+				for (int row = 0; row < 3; row++)
+				{
+					results.Open(host.Test, row.ToString(), "Row", null);
+					results.AddValue(host.Test, "Freq", row + 1.0, "GHz");
+					if (row < 2)
+					{
+						results.Open(host.Test, "Pts", "Pts", null);
+						for (int point = 0; point < 2 - row; point++)
+						{
+							results.Open(host.Test, point.ToString(), "Row", null);
+							results.AddValue(host.Test, "Level", -row - point - 0.5, "dBm");
+							results.Publish(host.Test);
+						}
+						results.Publish(host.Test);
+					}
+					results.Publish(host.Test);
+				}
+				results.Publish(host.Test);
+				results.AddValue(host.Test, "Outcome", Outcome.Fail, new Attribute[0]);
+
+				Assert.Equal("-1.5 dBm", manager.GetValue("/SweepTest/Sweep[1]/Pts[0]/Level"));
+				Assert.Equal(string.Empty, manager.GetValue("/SweepTest/Sweep[2]/Pts"));
+				Assert.True(manager.SetCurrentField("/SweepTest", false));
+				Assert.Equal(new[] { "/Sweep/0/Freq=1 GHz", "/Sweep/0/Pts/0/Level=-0.5 dBm", "/Sweep/0/Pts/1/Level=-1.5 dBm",
+					"/Sweep/1/Freq=2 GHz", "/Sweep/1/Pts/0/Level=-1.5 dBm", "/Sweep/2/Freq=3 GHz", "/Sweep/2/Pts=", "/Outcome=Fail" },
+					Leaves(manager.CurrentField, ""));
+				Assert.False(status.CheckOnFail(host.Test));
+				Assert.StartsWith("Test Failure :" + NL + "\tSweep\tResults = " + NL + "The value of Table SweepTest/Sweep", description);
+				Assert.Contains(NL + "3 GHz,", description);
 			}
 		}
 

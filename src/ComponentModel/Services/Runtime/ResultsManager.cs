@@ -137,7 +137,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
 
             private void SetColumnName(string name, Boolean removeLast, Boolean resetInner)
             {
-                if (IsInnerTable(name))
+                if (IsInnerTable(name) && CurrentRow[name] is string)
                 {
                     if (removeLast)
                     {
@@ -191,7 +191,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                         {
                             DataRow[] rows = CurrentRelation.ParentTable.Rows.Find(GetParentRowId(m_innerRelationId)).GetChildRows(CurrentRelation);
                             childFieldName = rows[0][PrimaryColumn].ToString();
-                            if (rows.Length > 1)
+                            if (childFieldName != GetParentRowId(m_innerRelationId) + RelationRowNameSeparator)
                             {
                                 string[] s = SplitInnerRowStrings(childFieldName);
                                 m_currentFieldPath = LocatorManipulator.CombineIndex(m_currentFieldPath, s[s.Length - 1]);
