@@ -153,6 +153,39 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 		}
 
 		[Fact]
+		public void ATableWhosePassedRowsWereNotKeptIsPublishedAndTheFailureDescribed()
+		{
+			using (RuntimeHost host = new RuntimeHost())
+			{
+				IResultsService results = host.Get<IResultsService>();
+				ITestStatusService status = host.Get<ITestStatusService>();
+				string description = null;
+				host.WhenShown<PauseOnFailDialog>(dialog =>
+				{
+					description = Dialogs.Find<TextBox>(dialog, "failLabel").Text;
+					Dialogs.Find<Button>(dialog, "continueButton").PerformClick();
+				});
+
+				// The failure adapter keeps no passed row: the inner table, then the sweep, are empty when published.
+				results.Open(host.Test, "SweepTest", "Test", null);
+				results.Open(host.Test, "Sweep", "Sweep", null);
+				results.Open(host.Test, "0", "Row", null);
+				results.AddValue(host.Test, "Freq", 1.0, "GHz");
+				results.Open(host.Test, "Pts", "Pts", null);
+				results.Open(host.Test, "0", "Row", null);
+				results.AddValue(host.Test, "Level", -0.5, "dBm");
+				for (int level = 0; level < 4; level++)
+				{
+					results.Publish(host.Test);
+				}
+				results.AddValue(host.Test, "Outcome", Outcome.Fail, new Attribute[0]);
+
+				Assert.False(status.CheckOnFail(host.Test));
+				Assert.Equal("Test Failure :" + NL + "\tOutcome = Fail", description);
+			}
+		}
+
+		[Fact]
 		public void ThePromptIsSkippedForAComponentTheUserExemptedAndWhenDeactivated()
 		{
 			using (RuntimeHost host = new RuntimeHost())

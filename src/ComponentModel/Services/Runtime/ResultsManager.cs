@@ -190,6 +190,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                         if (m_inner)
                         {
                             DataRow[] rows = CurrentRelation.ParentTable.Rows.Find(GetParentRowId(m_innerRelationId)).GetChildRows(CurrentRelation);
+                            if (rows.Length == 0)
+                            {
+                                return false;
+                            }
                             childFieldName = rows[0][PrimaryColumn].ToString();
                             if (childFieldName != GetParentRowId(m_innerRelationId) + RelationRowNameSeparator)
                             {
@@ -208,6 +212,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                             }
                             SetColumnName(childFieldName, false, false);
                             return true;
+                        }
+                        if (CurrentTable.Rows.Count == 0)
+                        {
+                            return false;
                         }
                         childFieldName = CurrentTable.Rows[0][PrimaryColumn].ToString();
                         m_currentFieldPath = LocatorManipulator.CombineIndex(m_currentFieldPath, childFieldName);
