@@ -90,6 +90,18 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 			}
 		}
 
+		/// <summary>Continues at each prompt; gives the description the last one showed.</summary>
+		private static Func<string> ContinueAtEachPrompt(RuntimeHost host)
+		{
+			string description = null;
+			host.WhenShown<PauseOnFailDialog>(dialog =>
+			{
+				description = Dialogs.Find<TextBox>(dialog, "failLabel").Text;
+				Dialogs.Find<Button>(dialog, "continueButton").PerformClick();
+			});
+			return () => description;
+		}
+
 		/// <summary>The leaf values under a field, by their paths; a walk that does not end fails.</summary>
 		private static IEnumerable<string> Leaves(ResultField field, string path, int depth = 0)
 		{
@@ -110,12 +122,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 				ITestStatusService status = host.Get<ITestStatusService>();
 				ResultsManager manager = host.Get<ResultsManager>();
 				host.Record(storeItems: true);
-				string description = null;
-				host.WhenShown<PauseOnFailDialog>(dialog =>
-				{
-					description = Dialogs.Find<TextBox>(dialog, "failLabel").Text;
-					Dialogs.Find<Button>(dialog, "continueButton").PerformClick();
-				});
+				Func<string> description = ContinueAtEachPrompt(host);
 
 				// Rows 0 and 1 of the sweep hold two and one inner points, row 2 none; each level is published.
 				results.Open(host.Test, "SweepTest", "Test", null);
@@ -147,8 +154,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 					"/Sweep/1/Freq=2 GHz", "/Sweep/1/Pts/0/Level=-1.5 dBm", "/Sweep/2/Freq=3 GHz", "/Sweep/2/Pts=", "/Outcome=Fail" },
 					Leaves(manager.CurrentField, ""));
 				Assert.False(status.CheckOnFail(host.Test));
-				Assert.StartsWith("Test Failure :" + NL + "\tSweep\tResults = " + NL + "The value of Table SweepTest/Sweep", description);
-				Assert.Contains(NL + "3 GHz,", description);
+				Assert.StartsWith("Test Failure :" + NL + "\tSweep\tResults = " + NL + "The value of Table SweepTest/Sweep", description());
+				Assert.Contains(NL + "3 GHz,", description());
 			}
 		}
 
@@ -159,12 +166,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 			{
 				IResultsService results = host.Get<IResultsService>();
 				ITestStatusService status = host.Get<ITestStatusService>();
-				string description = null;
-				host.WhenShown<PauseOnFailDialog>(dialog =>
-				{
-					description = Dialogs.Find<TextBox>(dialog, "failLabel").Text;
-					Dialogs.Find<Button>(dialog, "continueButton").PerformClick();
-				});
+				Func<string> description = ContinueAtEachPrompt(host);
 
 				// The failure adapter keeps no passed row: the inner table, then the sweep, are empty when published.
 				results.Open(host.Test, "SweepTest", "Test", null);
@@ -181,7 +183,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 				results.AddValue(host.Test, "Outcome", Outcome.Fail, new Attribute[0]);
 
 				Assert.False(status.CheckOnFail(host.Test));
-				Assert.Equal("Test Failure :" + NL + "\tOutcome = Fail", description);
+				Assert.Equal("Test Failure :" + NL + "\tOutcome = Fail", description());
 			}
 		}
 
