@@ -16,7 +16,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 	}
 
 	/// <summary>
-	/// ExpressionManager compiles Boolean C# expressions over named resources and evaluates them.
+	/// ExpressionManager compiles Boolean C# and Basic expressions over named resources and evaluates them.
 	/// </summary>
 	public class ExpressionTests
 	{
@@ -47,6 +47,25 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Start
 
 				Assert.Throws<ExpressionCompilationException>(() =>
 					expressions.CreateExpressionEvaluator(null, "meter.Reading <", CodeLanguage.CSharp, resources));
+			}
+		}
+
+		// Basic is compiled by the vbnc on PATH (stubs/vbnc here).
+		[Fact]
+		public void BasicExpressionEvaluatesTrueAndFalseAndAMalformedOneThrows()
+		{
+			using (BaseServiceManager mgr = new BaseServiceManager())
+			{
+				IExpressionService expressions = (IExpressionService)mgr.GetService(typeof(IExpressionService));
+				Meter meter = new Meter { Reading = 4.98 };
+				Hashtable resources = new Hashtable { { "meter", meter } };
+
+				IExpressionEvaluator evaluator = expressions.CreateExpressionEvaluator(null, "meter.Reading > 4.9 AndAlso meter.Reading < 5.1", CodeLanguage.Basic, resources);
+				Assert.True(evaluator.Evaluate());
+				meter.Reading = 5.2;
+				Assert.False(evaluator.Evaluate());
+				Assert.Throws<ExpressionCompilationException>(() =>
+					expressions.CreateExpressionEvaluator(null, "meter.Reading > 5.0 AndAlso", CodeLanguage.Basic, resources));
 			}
 		}
 
