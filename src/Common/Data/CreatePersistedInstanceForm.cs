@@ -60,7 +60,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
             m_adapterNewDataInfo = info;
             Adapters.Items.AddRange(m_adapterNewDataInfo);
-            Adapters.SelectedIndex = 0;
+            if (Adapters.Items.Count > 0)
+            {
+                Adapters.SelectedIndex = 0;
+            }
         }
 
         protected override void Dispose(bool disposing)
