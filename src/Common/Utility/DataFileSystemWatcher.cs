@@ -83,6 +83,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
                 m_paths[i] = CommonDirectories.DecodeDirectoryName(m_paths[i]);
                 if (!Directory.Exists(m_paths[i]))
                 {
+                    m_fileSystemWatchers = (FileSystemWatcher[])ar.ToArray(typeof(FileSystemWatcher));
                     return;
                 }
                 for (int j = 0; j < m_filters.Length; j++)
