@@ -266,6 +266,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
                 }
             }
 
+            if (technologyData == null)
+            {
+                return null;
+            }
+
             // VISA IO
             if (technologyData.Equals(DriverVisaIOAnalyzer.TechnologyName))
             {
