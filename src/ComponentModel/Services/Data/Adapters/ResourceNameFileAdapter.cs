@@ -198,6 +198,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         /// <param name="e">Information about the renamed file.</param>
         private void HandleFileRenamed(object source, RenamedEventArgs e)
         {
+            if (e.FullPath.ToLower().Equals(GetFilename().ToLower()))
+            {
+                HandleFileChanged(source, new FileSystemEventArgs(e.ChangeType, Path.GetDirectoryName(e.FullPath), e.Name));
+                return;
+            }
             HandleFileChanged(source, new FileSystemEventArgs(e.ChangeType, Path.GetDirectoryName(e.OldFullPath), e.OldName));
         }
 
