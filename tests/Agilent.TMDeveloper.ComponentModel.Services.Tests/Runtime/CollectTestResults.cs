@@ -113,6 +113,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 		{
 			public double Power { get { return 1.5; } }
 			public Uri Address { get { return new Uri("http://localhost/"); } }
+			public object Setting { get { return "low"; } }
 			[PublishAction(PublishActions.UI)]
 			public int Shown { get { return 1; } }
 		}
@@ -129,6 +130,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Runtime
 				results.AddProperties("/Test1", new Probe(), null);
 
 				Assert.Equal("1.5", manager.GetValue("/Test1/Power"));
+				Assert.Equal("low", manager.GetValue("/Test1/Setting"));
 				Assert.Null(manager.GetValue("/Test1/Address"));
 				Assert.Null(manager.GetValue("/Test1/Shown"));
 			}

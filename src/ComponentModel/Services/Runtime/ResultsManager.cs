@@ -291,6 +291,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                         else
                         {
                             int index = CurrentTable.Rows.Count - 1;
+                            if (index < 0)
+                            {
+                                return false;
+                            }
                             lastChildFieldName = CurrentTable.Rows[index][PrimaryColumn].ToString();
                             m_currentFieldPath = LocatorManipulator.CombineIndex(m_currentFieldPath, lastChildFieldName);
                             m_currentRowString = lastChildFieldName;
@@ -312,7 +316,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                     return false;
                 }
                 XmlNode childNode = m_currentNode.LastChild;
-                if (childNode == null)
+                if (childNode == null || !(childNode is XmlElement))
                 {
                     return false;
                 }
@@ -882,7 +886,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                             {
                                 count--;
                                 i--;
-                                relation = CurrentRelation.ParentTable.ParentRelations[0];
+                                relation = relation.ParentTable.ParentRelations[0];
                                 if (!keyFound)
                                 {
                                     outerTableName = innerRowStrings[i] + RelationRowNameSeparator + outerTableName;
@@ -1955,7 +1959,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
         {
             foreach (Type type in FilterTypes)
             {
-                if (propertyType.IsAssignableFrom(type))
+                if (type.IsAssignableFrom(propertyType))
                 {
                     return true;
                 }
