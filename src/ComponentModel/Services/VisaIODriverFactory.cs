@@ -106,8 +106,12 @@ internal class VisaIODriverFactory : InstrumentDriverFactory
 
 		VisaIO instrument = null;
 		if( m_dioSession.VisaResourceName == null )
+		{
+			if (!throwException)
+				return null;
 			throw new ArgumentNullException( "VisaResourceName",
 						Properties.Resources.VisaResourceNameNull );
+		}
 
 		try
 		{
