@@ -51,6 +51,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 			{
 				InstrumentDriverFactory.HandleIncompatibleSessionConfigurationTypeError(
 					sessionConfiguration, driverType, throwException);
+				return null;
 			}
 
             VxipnpSessionConfiguration vxipnpSession = (VxipnpSessionConfiguration)sessionConfiguration;
