@@ -26,6 +26,13 @@ namespace Agilent.TMDeveloper.ComponentModel.Services
 		T SendOnUIThread<T>(object requestor, Func<T> function);
 
 		/// <summary>
+		/// Runs an action on the user interface thread without waiting for it.
+		/// </summary>
+		/// <param name="requestor">The object making the request, or null.</param>
+		/// <param name="action">The action.</param>
+		void PostOnUIThread(object requestor, Action action);
+
+		/// <summary>
 		/// Shows an element in a modal dialog.
 		/// </summary>
 		/// <param name="requestor">The object showing the dialog, or null.</param>

@@ -73,7 +73,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
         {
             if (ExternalUIServiceImplementation != null)
             {
-                ExternalUIServiceImplementation.SendOnUIThread(requestor, action);
+                ExternalUIServiceImplementation.PostOnUIThread(requestor, action);
                 return;
             }
             if (ParentWpfWindow == null)
@@ -137,6 +137,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
         #region Constants
         private const UInt32 SND_ASYNC = 1;
         private const UInt32 SND_MEMORY = 4;
+        private static readonly object s_soundLock = new object();
+        private static GCHandle s_soundHandle;
         #endregion
 
         #region Instance Variables
@@ -305,6 +307,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
         private delegate object CreateDialogHandler(Type type);
         [DllImport("Winmm.dll", EntryPoint = "PlaySound")]
         static extern bool PlaySound(byte[] data, IntPtr hMod, uint dwFlags);
+        [DllImport("Winmm.dll", EntryPoint = "PlaySound")]
+        static extern bool PlaySound(IntPtr data, IntPtr hMod, uint dwFlags);
 
         public DialogResult ShowMessage(object requestor,
            string message,
@@ -688,7 +692,13 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
 			if (s == null) return;
 			byte[] byData = new byte[s.Length]; 
 			s.Read(byData, 0, (int)s.Length);
-			PlaySound(byData, System.IntPtr.Zero , SND_ASYNC | SND_MEMORY);
+			lock (s_soundLock)
+			{
+				GCHandle handle = GCHandle.Alloc(byData, GCHandleType.Pinned);
+				PlaySound(handle.AddrOfPinnedObject(), System.IntPtr.Zero , SND_ASYNC | SND_MEMORY);
+				if (s_soundHandle.IsAllocated) s_soundHandle.Free();
+				s_soundHandle = handle;
+			}
 		}
 
 		#endregion Sounds
