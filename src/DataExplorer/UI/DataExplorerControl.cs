@@ -836,6 +836,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 
 		void UpdateView()
 		{
+			if (m_relationships == null)
+				return;
+
 			// remember selection
 			object selection = null;
 			TreeView newView;
