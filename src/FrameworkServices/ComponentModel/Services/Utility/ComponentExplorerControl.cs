@@ -370,8 +370,15 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 
 		private void ClearSelectionInternal()
 		{
+			if (uiListBar1.Groups.Count == 0 || uiListBar1.SelectedIndex < 0)
+			{
+				return;
+			}
 			ListView view = uiListBar1.Groups[uiListBar1.SelectedIndex].HostedControl as ListView;
-			view.Items[0].Selected = true;
+			if (view != null && view.Items.Count > 0)
+			{
+				view.Items[0].Selected = true;
+			}
 		}
 
 		public void ShowCategory(string category)
@@ -609,6 +616,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 
 		private void UpdateView()
 		{
+			if (m_dataView == null)
+			{
+				return;
+			}
+
 			// save the user's selection from the view
 			string selectedItem = string.Empty;
 			string selectedCategory = string.Empty;
