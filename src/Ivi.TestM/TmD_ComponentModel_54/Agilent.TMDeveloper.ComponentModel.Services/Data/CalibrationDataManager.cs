@@ -810,7 +810,18 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             if (callback == null)
                 return;
 
-            callback.EndInvoke(result);
+            try
+            {
+                callback.EndInvoke(result);
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLineIf(TmTraceSwitch.DataSwitch.TraceInfo, 
+                    new TmTraceEntry(this, TmTraceSwitch.DataSwitch, TmTraceLevel.Info, ex, 
+                        "Calibration service - refresh errored."));
+                m_adapters.ClearBusy(result.AsyncState as CalibrationDataAdapter);
+                return;
+            }
 
             CalibrationDataAdapter adapter = result.AsyncState as CalibrationDataAdapter;
 
@@ -1019,7 +1030,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                     }
                 }
 
-                return subjectOfCalibration as string;
+                return subjectOfCalibrationStr;
             }
 
             if (subjectOfCalibration.GetType().IsArray)
