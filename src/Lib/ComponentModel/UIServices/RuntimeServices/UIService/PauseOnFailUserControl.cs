@@ -143,6 +143,7 @@ public partial class PauseOnFailUserControl : UserControl, IPauseOnFailDialog, I
     private void OnIgnoreFailureClicked(object sender, RoutedEventArgs e)
     {
         this.Result = DialogResult.Ignore;
+        m_timeoutButton.Visibility = Visibility.Collapsed;
         m_uiService.CloseModelDialog(this, this);
     }
 
@@ -233,6 +234,7 @@ public partial class PauseOnFailUserControl : UserControl, IPauseOnFailDialog, I
     private void OnRetestFailureClicked(object sender, RoutedEventArgs e)
     {
         this.Result = DialogResult.Retry;
+        m_timeoutButton.Visibility = Visibility.Collapsed;
         m_uiService.CloseModelDialog(this, this);
     }
 
@@ -244,6 +246,7 @@ public partial class PauseOnFailUserControl : UserControl, IPauseOnFailDialog, I
     private void OnAbortClicked(object sender, RoutedEventArgs e)
     {
         this.Result = DialogResult.Abort;
+        m_timeoutButton.Visibility = Visibility.Collapsed;
         m_uiService.CloseModelDialog(this, this);
     }
     /// <summary>
