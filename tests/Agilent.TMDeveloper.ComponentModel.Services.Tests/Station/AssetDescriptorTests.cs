@@ -36,6 +36,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 
 				AssetDescriptor scope = Assert.IsType<AssetDescriptor>(descriptors.GetAssetDescriptor(null, "Scope", typeof(AssetDescriptor)));
 				Assert.Equal("Scope", scope.AssetName);
+				Assert.IsType<Dmm34401Descriptor>(descriptors.GetAssetDescriptor(null, "Dmm", null));
 			}
 		}
 

@@ -2429,7 +2429,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 							{
 								throw new InvalidOperationException("Failed to acquire the ComponentService.");
 							}
-							string holderKey=string.Format("{0}{1}{2}", expectedType.FullName, AssetKeySeparator, assetName);
+							string holderKey=string.Format("{0}{1}{2}", (expectedType ?? actualAssetDescriptorType).FullName, AssetKeySeparator, assetName);
 							//---Workaround-- need to wrap CreateInstance with try-catch to get custom exception support (and
 							//               keep the same as used elsewhere in this file.
 							try
