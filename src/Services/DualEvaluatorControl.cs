@@ -116,7 +116,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters
                 propertyGrid.PropertySort = PropertySort.CategorizedAlphabetical;
                 propertyGrid.HelpVisible = true;
 
-                m_dualEvaluator.SetQuickFilterMode(false);
+                if(m_dualEvaluator != null)
+                    m_dualEvaluator.SetQuickFilterMode(false);
 
                 Height = m_largeHeight;
             }
@@ -125,7 +126,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters
                 propertyGrid.PropertySort = PropertySort.Alphabetical;
                 propertyGrid.HelpVisible = false;
 
-                m_dualEvaluator.SetQuickFilterMode(true);
+                if(m_dualEvaluator != null)
+                    m_dualEvaluator.SetQuickFilterMode(true);
 
                 Height = m_smallHeight;
             }
