@@ -98,7 +98,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters
 			if(val.ToLower().StartsWith("like"))
 			{
 				isAllorAny = false;
-				hasAny = true;
+				hasLike = true;
 				val = val.Substring(4);
 			}
 			if(val.ToLower().StartsWith("any of"))
@@ -154,13 +154,13 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters
 					try
 					{
 						// check that a valid Regular Expression can be formed from the user's input.
-						Regex reg = new Regex(items[0], RegexOptions.IgnoreCase);
+						Regex reg = new Regex(hasLike ? items[0].Replace("*", ".*").Replace("?", ".") : items[0], RegexOptions.IgnoreCase);
 					}
 					catch (Exception ex)
 					{
 						throw new ArgumentException(String.Format("Unable to form a valid Regular Expression from the input value.\n{0}", ex.Message), context.PropertyDescriptor.Name, ex);
 					}
-					strValue = items[0];
+					strValue = (hasLike ? "like " : "") + items[0];
 				}
 				else
 				{
@@ -169,7 +169,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters
 					{
 						try
 						{
-						Regex reg = new Regex(items[count], RegexOptions.IgnoreCase);
+						Regex reg = new Regex(hasLike ? items[count].Replace("*", ".*").Replace("?", ".") : items[count], RegexOptions.IgnoreCase);
 						}
 						catch (Exception ex)
 						{
@@ -177,7 +177,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters
 						}
 
 					}
-					strValue = string.Format("{0}{1}",hasAny? "any of " : "all of ",string.Join(", ",items));
+					strValue = string.Format("{0}{1}{2}",hasLike? "like " : "",hasAny? "any of " : "all of ",string.Join(", ",items));
 				}
 
 

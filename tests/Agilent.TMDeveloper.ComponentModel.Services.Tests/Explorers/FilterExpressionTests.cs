@@ -65,6 +65,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 		[InlineData("Interfaces", "all of IGain, INoise", "all of IGain, INoise", false)]
 		[InlineData("Interfaces", "all of IGain,IPowerPath", "all of IGain, IPowerPath", true)]
 		[InlineData("Interfaces", "any of INoise", "INoise", false)]
+		[InlineData("Interfaces", "like *.IGain", "like *.IGain", true)]
 		[InlineData("ITmExecutable", "true", "True", true)]
 		[InlineData("ITmExecutable", "False", "False", false)]
 		[InlineData("ITmExecutable", "(none)", "(none)", true)]
