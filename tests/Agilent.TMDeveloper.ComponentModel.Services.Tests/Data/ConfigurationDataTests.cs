@@ -210,6 +210,20 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Data
 		}
 
 		[Fact]
+		public void AValueIsAddedInsideASectionLeftEmpty()
+		{
+			using (ConfigurationHost c = new ConfigurationHost())
+			{
+				c.Manager.SetData(null, "A/x", 1);
+				Assert.True(c.Manager.RemoveData(null, "A/x"));
+				c.Manager.SetData(null, "A/y", 2);
+
+				Assert.Equal(2, c.Service.GetData(null, "A/y", 0));
+				Assert.Equal(-1, c.Service.GetData(null, "y", -1));
+			}
+		}
+
+		[Fact]
 		public void ListDataGivesTheValuesOfOneSectionByTheirFullKeys()
 		{
 			using (ConfigurationHost c = new ConfigurationHost())

@@ -671,6 +671,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
                     RecurseCreateNewKey(nodeStack, startNode.FirstChild, ref key, ref value);
                 }
+                else
+                {
+                    RecurseCreateNewNodeFromKey(nodeStack, startNode, ref key, ref value);
+                    return;
+                }
             }
 
             // Process the sibling nodes.
