@@ -110,13 +110,13 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 
         public bool IsBusy()
         {
-            return (m_tmDataManager.IsBusy() ||
+            return ((m_tmDataManager != null && m_tmDataManager.IsBusy()) ||
                     m_componentManager.IsBusy());
         }
 
         private void SetControlView()
         {
-            if (m_control != null && m_control.IsHandleCreated)
+            if (m_control != null && m_control.IsHandleCreated && m_tmDataManager != null)
             {
                 DataView view = m_tmDataManager.CreateView();
                 view.RowFilter = m_resourceKindFilter;
@@ -210,7 +210,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
         private void m_control_Load(object sender, EventArgs e)
         {
             m_componentManager.FastRefresh(true);
-            m_tmDataManager.FastRefresh(true);
+            if (m_tmDataManager != null)
+                m_tmDataManager.FastRefresh(true);
 
             SetCatalog();
             SetControlView();
