@@ -250,9 +250,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Serialization
 				// If we weren't able to find the type, maybe its in one of our serializing assemblies....
 				// Let's load and look
 				string[] names = typeName.Split(new char[]{','});
+				for (int i = 0; i < names.Length; i++)
+					names[i] = names[i].Trim();
 				string typesName = names[0];
 				string assemName = names.Length >= 2 ? names[1] : string.Empty;
-				string extraAssemblyInfo = names.Length > 2 ?  String.Join(",",names, 1, names.Length - 1) : string.Empty;
+				string extraAssemblyInfo = names.Length > 2 ?  String.Join(", ",names, 1, names.Length - 1) : string.Empty;
 				string typeAssembly = names.Length >= 2 ? String.Join(",",names, 0, 2): string.Empty;
 
 				// Before we try anything edgy, let's reconstitute the type and assembly names and retry
