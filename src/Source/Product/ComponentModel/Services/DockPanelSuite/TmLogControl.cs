@@ -1328,7 +1328,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
 
             if (m_isLogging)
             {
-                string timeStampString = timeStamp.ToShortDateString() + " " + timeStamp.Hour + ":" + timeStamp.Minute + ":" + timeStamp.Second + "." + timeStamp.Millisecond;
+                string timeStampString = timeStamp.ToShortDateString() + " " + timeStamp.Hour.ToString("00") + ":" + timeStamp.Minute.ToString("00") + ":" + timeStamp.Second.ToString("00") + "." + timeStamp.Millisecond.ToString("000");
                 var listViewItem = new ListViewItem();
 
                 if (isException)
