@@ -519,7 +519,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility {
     }
 
     public void NavigateTo(LibraryManager.ValidationData validationData) {
-      NavigateTo(validationData.Typename, validationData.AdapterSpecificKey);
+      BuildRelationships(false);
+      DataInstance instance = m_relationshipCollection.FindInstance(validationData.Adapter, validationData.AdapterSpecificKey);
+
+      if (instance != null) {
+        m_control.SelectNode(instance);
+      }
     }
 
     public void NavigateTo(string typename) {
