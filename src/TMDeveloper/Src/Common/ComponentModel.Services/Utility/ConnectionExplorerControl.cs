@@ -61,7 +61,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
    buttonIndicator.ParentControl = this.refreshButton.Parent;
    buttonIndicator.ImageIndices = new int[]{0,1,2,3};
    this.busyManagerMonitor.Indicator = buttonIndicator;
-   this.busyManagerMonitor.SetBusyDelegate(new BusyManagerMonitor.IsManagerBusy(m_connectionExplorer.IsBusy));
+   if (m_connectionExplorer != null)
+    this.busyManagerMonitor.SetBusyDelegate(new BusyManagerMonitor.IsManagerBusy(m_connectionExplorer.IsBusy));
   }
   #endregion Windows Forms Designer Generated Code
 
