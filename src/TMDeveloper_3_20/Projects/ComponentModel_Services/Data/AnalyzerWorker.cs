@@ -181,8 +181,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 			{ 
 				// Avoid duplicates - Always use latest information if conflicts exist
 				DataRow oldRow = dt.Rows.Find(newRowkey);
-				DateTime oldModDate = (DateTime) oldRow["ModifiedDate"];
-				DateTime newModDate = (DateTime) newRow["ModifiedDate"];
+				DateTime oldModDate = (oldRow["ModifiedDate"] is DateTime) ? (DateTime) oldRow["ModifiedDate"] : DateTime.MinValue;
+				DateTime newModDate = (newRow["ModifiedDate"] is DateTime) ? (DateTime) newRow["ModifiedDate"] : DateTime.MinValue;
 				if (oldModDate < newModDate)
 				{
 					// Replace information with info read later
@@ -191,8 +191,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 				}
 				else if (oldModDate == newModDate)
 				{
-					DateTime oldCreDate = (DateTime) oldRow["CreationDate"];
-					DateTime newCreDate = (DateTime) newRow["CreationDate"];
+					DateTime oldCreDate = (oldRow["CreationDate"] is DateTime) ? (DateTime) oldRow["CreationDate"] : DateTime.MinValue;
+					DateTime newCreDate = (newRow["CreationDate"] is DateTime) ? (DateTime) newRow["CreationDate"] : DateTime.MinValue;
 					if (newCreDate < oldCreDate)
 					{
 						// Replace information with info read later
