@@ -361,7 +361,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
 
 			ResultField resultFieldOutcome = this [WellKnownNames.Outcome];
 
-			if (resultFieldOutcome != null && resultFieldOutcome.Value != System.DBNull.Value)
+			if (resultFieldOutcome != null && resultFieldOutcome.Value != null && resultFieldOutcome.Value != System.DBNull.Value)
 			{
 				m_outcome = (Outcome) resultFieldOutcome.Value;
 			}
