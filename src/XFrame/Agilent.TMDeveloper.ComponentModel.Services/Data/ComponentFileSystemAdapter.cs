@@ -27,6 +27,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
         private bool m_searchGac = false;
         private bool m_needsRefresh = true;
         private List<FileSystemWatcher> m_watchers = new List<FileSystemWatcher>();
+        private static readonly TextWriterTraceListener s_consoleListener = new TextWriterTraceListener(Console.Out);
 
         /// <summary>
         /// Creates the adapter; it watches the default component folder.
@@ -317,7 +318,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             {
                 if (e.Name.EndsWith(ext))
                 {
-                    Trace.Listeners.Add(new TextWriterTraceListener(Console.Out)); // Writes to stdout
+                    lock (s_consoleListener)
+                    {
+                        if (!Trace.Listeners.Contains(s_consoleListener))
+                            Trace.Listeners.Add(s_consoleListener); // Writes to stdout
+                    }
                     Trace.AutoFlush = true;
                     Trace.WriteLineIf(TmTraceSwitch.DataSwitch.TraceInfo, "file system event");
                     switch (e.ChangeType)
