@@ -228,21 +228,30 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
             componentMgrBusyMonitor.BusyCycleEnd += componentManagerBusyCycle_End;
             componentMgrBusyMonitor.Indicator = pbi;
             componentMgrBusyMonitor.TimerInterval = 125;
-            componentMgrBusyMonitor.SetBusyDelegate(m_EquipmentExplorer.ComponentManager.IsBusy);
+            if (m_EquipmentExplorer != null)
+            {
+                componentMgrBusyMonitor.SetBusyDelegate(m_EquipmentExplorer.ComponentManager.IsBusy);
+            }
 
             ToolBarButtonBusyIndicator btnBusyIndFind = new ToolBarButtonBusyIndicator();
             btnBusyIndFind.ImageIndices = new int[]{0, 1, 2, 3};
             btnBusyIndFind.Button = findInstrumentsButton;
             btnBusyIndFind.ParentControl = findInstrumentsButton.Parent;
             findInstrumentsBusyMonitor.Indicator = btnBusyIndFind;
-            findInstrumentsBusyMonitor.SetBusyDelegate(m_EquipmentExplorer.IsFindInstrumentsOperationInProgress);
+            if (m_EquipmentExplorer != null)
+            {
+                findInstrumentsBusyMonitor.SetBusyDelegate(m_EquipmentExplorer.IsFindInstrumentsOperationInProgress);
+            }
 
             ToolBarButtonBusyIndicator btnBusyIndIdn = new ToolBarButtonBusyIndicator();
             btnBusyIndIdn.ImageIndices = new int[]{7, 8, 9, 10};
             btnBusyIndIdn.Button = idQueryButton;
             btnBusyIndIdn.ParentControl = idQueryButton.Parent;
             queryIdentityBusyMonitor.Indicator = btnBusyIndIdn;
-            queryIdentityBusyMonitor.SetBusyDelegate(m_EquipmentExplorer.IsQueryOperationInProgress);
+            if (m_EquipmentExplorer != null)
+            {
+                queryIdentityBusyMonitor.SetBusyDelegate(m_EquipmentExplorer.IsQueryOperationInProgress);
+            }
 
             UpdateQueryButtonToolTipText(null);
 
@@ -267,6 +276,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
                 m_EquipmentExplorer.OperationStarted -= OperationStarted_Handler;
                 m_EquipmentExplorer.OperationCancelled -= OperationCancelled_Handler;
                 m_EquipmentExplorer.OperationCompleted -= OperationCompleted_Handler;
+                m_EquipmentExplorer.ExternalDataChanged -= m_EquipmentExplorer_ExternalDataChanged;
+                m_EquipmentExplorer.ComponentManagerChanged -= m_EquipmentExplorer_ComponentManagerChanged;
             }
 
             if (disposing)
@@ -1173,7 +1184,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
                     typeof(DriverSelection).IsAssignableFrom(treeView1.SelectedNode.Tag.GetType()))
                 {
                     TmDesignerSupportService tss = m_EquipmentExplorer.TmDesignerSupportService;
-                    if (! tss.Settings.Contains("PropertyName"))
+                    if (tss != null && ! tss.Settings.Contains("PropertyName"))
                     {
                         tss.Settings.Add("PropertyName", "From Equipment Explorer Control");
                     }
