@@ -57,8 +57,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
             VxipnpSessionConfiguration vxipnpSession = (VxipnpSessionConfiguration)sessionConfiguration;
 
 			if( vxipnpSession.VisaResourceName == null )
+			{
+				if (!throwException)
+					return null;
 				throw new ArgumentNullException( "VisaResourceName",
 					Properties.Resources.VisaResourceNameNull );
+			}
 
 
 			// Handle Vxi interop driver type

@@ -81,8 +81,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 			DirectIO driver = null;
 
 			if (dioSession.VisaResourceName == null)
+			{
+				if (!throwException)
+					return null;
 				throw new ArgumentNullException(
 					"VisaResourceName", Resources.VisaResourceNameNull);
+			}
 
 			try
 			{

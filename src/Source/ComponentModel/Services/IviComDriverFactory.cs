@@ -162,6 +162,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 
 			if (sessionConfiguration.VisaResourceName == null)
 			{
+				if (!throwException)
+					return null;
 				throw new ArgumentNullException("VisaResourceName", Resources.VisaResourceNameNull);
 			}
 

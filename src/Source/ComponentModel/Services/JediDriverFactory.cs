@@ -46,6 +46,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 
 			if (jediSessionConfig.VisaResourceName == null)
 			{
+				if (!throwException)
+					return null;
 				throw new ArgumentNullException("VisaResourceName", Resources.VisaResourceNameNull);
 			}
 
