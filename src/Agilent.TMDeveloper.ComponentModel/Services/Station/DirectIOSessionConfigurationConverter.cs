@@ -47,22 +47,22 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 		public override object CreateInstance(
 			ITypeDescriptorContext context, IDictionary propertyValues)
 		{
-			string div = (string)propertyValues["Description"];
+			string description = (string)propertyValues["Description"];
 
-			VisaAddress lia = (VisaAddress)propertyValues["VisaResourceName"];
+			VisaAddress visaAddress = (VisaAddress)propertyValues["VisaResourceName"];
 			string visaName = string.Empty;
-			if (lia != null)
+			if (visaAddress != null)
 			{
-				visaName = lia.ResourceName;
+				visaName = visaAddress.ResourceName;
 			}
-			bool lockedAtOpen = (bool)propValsHelp(propertyValues,"LockedAtOpen");
+			bool lockedAtOpen = (bool)GetPropertyValue(propertyValues,"LockedAtOpen");
 
-			int openTimeout = (int)propValsHelp(propertyValues,"OpenTimeout");
+			int openTimeout = (int)GetPropertyValue(propertyValues,"OpenTimeout");
 
-			int timeout = (int)propValsHelp(propertyValues,"Timeout");
+			int timeout = (int)GetPropertyValue(propertyValues,"Timeout");
 
 			TMDeveloper.ComponentModel.Services.Station.DriverSessionConfiguration s = 
-				new DirectIOSessionConfiguration(div, visaName, lockedAtOpen, openTimeout, timeout);
+				new DirectIOSessionConfiguration(description, visaName, lockedAtOpen, openTimeout, timeout);
 			return s;
 		}
 
@@ -72,7 +72,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 			return true;
 		}
 
-		object propValsHelp(IDictionary propertyValues, string propName)
+		object GetPropertyValue(IDictionary propertyValues, string propName)
 		{
 			object o = propertyValues[propName];
 

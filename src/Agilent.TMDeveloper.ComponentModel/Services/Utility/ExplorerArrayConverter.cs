@@ -9,7 +9,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
     {
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            // overwrite how string arrays are converted to string, ref SDA_Soft-00005550
+            // overwrite how string arrays are converted to string
             if (destinationType == typeof(string) && value != null && value.GetType() == typeof(string[]))
             {
                 // return the string using the specified separator
