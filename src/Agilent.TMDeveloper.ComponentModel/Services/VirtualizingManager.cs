@@ -25,8 +25,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services
             public override T Query<T>(string cmd, object[] args, int timeout)
             {
                 string result = m_virtualizer.ExecuteQueryCommand(m_acquisitionName, cmd, args, timeout);
-                T description = ConvertFromInvariantString<T>(result);
-                return description;
+                return ConvertFromInvariantString<T>(result);
             }
 
             public override void Write(string cmd, object[] args, int timeout)
@@ -37,8 +36,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services
             public override T Read<T>(int timeout)
             {
                 string result = m_virtualizer.ExecuteQueryCommand(m_acquisitionName, ReadCommand, new object[] { }, timeout);
-                T description = ConvertFromInvariantString<T>(result);
-                return description;
+                return ConvertFromInvariantString<T>(result);
             }
         }
         #endregion
