@@ -86,7 +86,7 @@ public partial class PauseOnFailUserControl : UserControl, IPauseOnFailDialog, I
     #region INotifyPropertyChanged Members
 
     /// <summary>
-    /// Implements INofityPropertyChanged for getting notifications when a event is fired
+    /// Implements INotifyPropertyChanged for getting notifications when a event is fired
     /// </summary>
     public event PropertyChangedEventHandler PropertyChanged;
 
