@@ -444,40 +444,40 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
 
 
 
-		private DataAdapterChangedEventHandler am;
+		private DataAdapterChangedEventHandler m_dataChanged;
 
 		[System.ComponentModel.Browsable (false)]
 		internal event DataAdapterChangedEventHandler DataChanged
 		{
 			add
 			{
-				DataAdapterChangedEventHandler goodValue, currentValue;
+				DataAdapterChangedEventHandler previousValue, currentValue;
 				do
 				{
-					currentValue = am;
+					currentValue = m_dataChanged;
                     DataAdapterChangedEventHandler newValue = (DataAdapterChangedEventHandler)Delegate.Combine(currentValue, value);
-					goodValue = Interlocked.CompareExchange(ref am, newValue, currentValue);
+					previousValue = Interlocked.CompareExchange(ref m_dataChanged, newValue, currentValue);
 				} 
-				while (goodValue != currentValue);
+				while (previousValue != currentValue);
 			}
 			remove
 			{
-				DataAdapterChangedEventHandler goodValue, currentValue;
+				DataAdapterChangedEventHandler previousValue, currentValue;
 				do
 				{
-					currentValue = am;
+					currentValue = m_dataChanged;
                     DataAdapterChangedEventHandler newValue = (DataAdapterChangedEventHandler)Delegate.Remove(currentValue, value);
-					goodValue = Interlocked.CompareExchange(ref am, newValue, currentValue);
+					previousValue = Interlocked.CompareExchange(ref m_dataChanged, newValue, currentValue);
 				} 
-				while (goodValue != currentValue);
+				while (previousValue != currentValue);
 			}
 		}
 
 		protected internal void OnDataChanged(DataAdapterChangeType change, DataSet data, string filter)
 		{
-			if (am != null)
+			if (m_dataChanged != null)
             {
-                am(this, new DataAdapterChangedEventArgs(change, data, filter));
+                m_dataChanged(this, new DataAdapterChangedEventArgs(change, data, filter));
             }
 		}
 		

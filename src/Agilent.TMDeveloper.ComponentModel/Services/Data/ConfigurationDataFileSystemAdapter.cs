@@ -738,11 +738,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                 XmlElement valueNode = m_xmlDocument.CreateElement("value", m_schemaUrn);
 
                 // Create new attributes for the node
-                XmlAttribute series = valueNode.SetAttributeNode("name", string.Empty);
-                series.Value = (string)nodeStack.Pop(); // Set the name attribute of value node.
+                XmlAttribute attribute = valueNode.SetAttributeNode("name", string.Empty);
+                attribute.Value = (string)nodeStack.Pop(); // Set the name attribute of value node.
 
-                series = valueNode.SetAttributeNode("type", string.Empty);
-                series.Value = value.GetType().ToString(); // Set the type attribute of value node.
+                attribute = valueNode.SetAttributeNode("type", string.Empty);
+                attribute.Value = value.GetType().ToString(); // Set the type attribute of value node.
 
 
                 string valueString = ResultsManager.ToXmlString(value); // Get the string representation of the Value.

@@ -39,8 +39,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 		{
 			Exception appException = null;
 
-			EquipmentConfigurationFileAdapter domain = (object)m_ConfigurationInfo.Adapter as EquipmentConfigurationFileAdapter;
-			string configFilePath = CommonDirectories.DecodeDirectoryName(domain.EquipmentConfigurationFile); 
+			EquipmentConfigurationFileAdapter fileAdapter = m_ConfigurationInfo.Adapter as EquipmentConfigurationFileAdapter;
+			string configFilePath = CommonDirectories.DecodeDirectoryName(fileAdapter.EquipmentConfigurationFile); 
 			string text = string.Empty;
 			if (errorInformation is Exception)
 			{

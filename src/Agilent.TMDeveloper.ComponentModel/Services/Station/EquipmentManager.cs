@@ -723,7 +723,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
 				VisaAddress resourceName=resourceNames[i];
 				if ((asset!=null) && (resourceName!=null))
 				{
-					VisaIO queryString=null;
+					VisaIO session=null;
 					try
 					{
 						switch (resourceName.InterfaceType)
@@ -740,9 +740,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
                                 {
                                     try
                                     {
-                                        queryString = new VisaIO(resourceName.ResourceName, false, timeout);
-                                        queryString.Write("*IDN?");
-                                        result.QueryResponses[i] = queryString.Read();
+                                        session = new VisaIO(resourceName.ResourceName, false, timeout);
+                                        session.Write("*IDN?");
+                                        result.QueryResponses[i] = session.Read();
                                         queryCompleted = true;
                                     }
                                     catch (Exception )
@@ -757,8 +757,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station
                                     finally
                                     {
                                         queryCount++;
-                                        if (queryString != null)
-                                            queryString.Dispose();
+                                        if (session != null)
+                                            session.Dispose();
                                     }
                                 }
 

@@ -160,9 +160,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
       // otherwise use connection view
       string typeName = (string)row["TypeName"];
       ComponentView componentView = new ComponentView(ci);
-      DataRowView dritRow = m_connectionExplorer.GetClass(typeName);
-      if (dritRow != null)
-        componentView = new ComponentView(ci.AcquisitionName, ci.ResourceKind, dritRow, false);
+      DataRowView classRow = m_connectionExplorer.GetClass(typeName);
+      if (classRow != null)
+        componentView = new ComponentView(ci.AcquisitionName, ci.ResourceKind, classRow, false);
       TreeNode driverNode = new TreeNode(ComponentExplorer.ParseShortName(typeName), 3, 3);
       driverNode.Tag = componentView;
       connectionNode.Nodes.Add(driverNode);

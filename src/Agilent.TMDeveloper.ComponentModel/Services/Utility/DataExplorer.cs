@@ -732,10 +732,10 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility {
 
       // If we didn't find it through the type resolution service, perhaps it's an object in one of our assemblies.
       if (type == null) {
-        ITmShell tmds = ((ITmShell) (GetService(typeof (ITmShell))));
+        ITmShell shell = ((ITmShell) (GetService(typeof (ITmShell))));
 
-        if (tmds != null) {
-          type = tmds.GetType(typename);
+        if (shell != null) {
+          type = shell.GetType(typename);
         }
       }
 
