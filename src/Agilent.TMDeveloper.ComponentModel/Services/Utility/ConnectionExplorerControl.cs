@@ -114,6 +114,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 
   private void UpdateView()
   {
+   if (m_dataView == null)
+    return;
+
    this.treeView.BeginUpdate();
    try
    {
