@@ -27,7 +27,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters
 
 			public abstract bool Match(object val);
 
-			protected string PrepRegexForLike(string val)
+			protected internal static string PrepRegexForLike(string val)
 			{
 				val = val.Replace("*",".*");
 				val = val.Replace("?",".");

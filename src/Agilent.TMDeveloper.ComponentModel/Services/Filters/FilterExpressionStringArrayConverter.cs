@@ -154,7 +154,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters
 					try
 					{
 						// check that a valid Regular Expression can be formed from the user's input.
-						Regex reg = new Regex(hasLike ? items[0].Replace("*", ".*").Replace("?", ".") : items[0], RegexOptions.IgnoreCase);
+						Regex reg = new Regex(hasLike ? FilterFieldEvaluator.PrepRegexForLike(items[0]) : items[0], RegexOptions.IgnoreCase);
 					}
 					catch (Exception ex)
 					{
@@ -169,7 +169,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Filters
 					{
 						try
 						{
-						Regex reg = new Regex(hasLike ? items[count].Replace("*", ".*").Replace("?", ".") : items[count], RegexOptions.IgnoreCase);
+						Regex reg = new Regex(hasLike ? FilterFieldEvaluator.PrepRegexForLike(items[count]) : items[count], RegexOptions.IgnoreCase);
 						}
 						catch (Exception ex)
 						{
