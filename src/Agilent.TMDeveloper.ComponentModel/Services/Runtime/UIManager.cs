@@ -306,8 +306,6 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Runtime
                       int timeout);
         private delegate object CreateDialogHandler(Type type);
         [DllImport("Winmm.dll", EntryPoint = "PlaySound")]
-        static extern bool PlaySound(byte[] data, IntPtr hMod, uint dwFlags);
-        [DllImport("Winmm.dll", EntryPoint = "PlaySound")]
         static extern bool PlaySound(IntPtr data, IntPtr hMod, uint dwFlags);
 
         public DialogResult ShowMessage(object requestor,
