@@ -810,6 +810,8 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
             if (callback == null)
                 return;
 
+            CalibrationDataAdapter adapter = result.AsyncState as CalibrationDataAdapter;
+
             try
             {
                 callback.EndInvoke(result);
@@ -819,11 +821,9 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Data
                 Trace.WriteLineIf(TmTraceSwitch.DataSwitch.TraceInfo, 
                     new TmTraceEntry(this, TmTraceSwitch.DataSwitch, TmTraceLevel.Info, ex, 
                         "Calibration service - refresh errored."));
-                m_adapters.ClearBusy(result.AsyncState as CalibrationDataAdapter);
+                m_adapters.ClearBusy(adapter);
                 return;
             }
-
-            CalibrationDataAdapter adapter = result.AsyncState as CalibrationDataAdapter;
 
             AdapterRefreshComplete(adapter);
             m_adapters.ClearBusy(adapter);
