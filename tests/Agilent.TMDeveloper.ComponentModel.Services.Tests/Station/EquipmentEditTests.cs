@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Agilent.TMDeveloper.ComponentModel.Exceptions;
 using Agilent.TMDeveloper.ComponentModel.Services.Station;
 using Agilent.TMDeveloper.ComponentModel.Utility;
@@ -114,6 +115,31 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Station
 				Assert.True(information.Contains("Scope"));
 				Assert.True(changes >= 3);
 				Assert.True(host.Configuration.IsDirty);
+			}
+		}
+
+		[Fact]
+		public void AnEditFromAnotherThreadWaitsForTheOpenTransactionInsteadOfFailing()
+		{
+			using (TempFolder folder = new TempFolder())
+			using (EquipmentHost host = new EquipmentHost(SampleEquipment.Write(folder["equipment.xml"])))
+			{
+				ConfigurationInfo configuration = host.Configuration;
+				int count = configuration.Assets.Count;
+				Exception error = null;
+				Thread edit = new Thread(() =>
+				{
+					try { NonPublic.Call(host.Equipment, "AddAssetInfo", configuration); }
+					catch (Exception e) { error = e; }
+				});
+				host.Equipment.Dom.BeginTransaction();
+				edit.Start();
+				Assert.False(edit.Join(300));
+				host.Equipment.Dom.EndTransaction();
+
+				Assert.True(edit.Join(10000));
+				Assert.Null(error);
+				Assert.Equal(count + 1, configuration.Assets.Count);
 			}
 		}
 	}

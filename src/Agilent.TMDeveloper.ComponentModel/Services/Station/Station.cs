@@ -59,10 +59,12 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Station {
         #region Public Methods
 
         public void BeginTransaction() {
-            if (m_TransactionInProgress)
-                throw new Exception("Transactions cannot be nested.");
-
             m_Mutex.WaitOne();
+
+            if (m_TransactionInProgress) {
+                m_Mutex.ReleaseMutex();
+                throw new Exception("Transactions cannot be nested.");
+            }
 
             m_TransactionInProgress = true;
         }
