@@ -113,6 +113,11 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Tests.Explorers
 				Assert.Same(bench.Configuration.Assets[0].Sessions[0], bench.Host.Shell.Selection);
 				TmToolboxItem item = (TmToolboxItem)bench.Host.DesignerSupport.GetSelectedToolboxItem();
 				Assert.Equal(new object[] { "DmmIO", ResourceKind.DriverSession }, new object[] { item.AcquisitionName, item.ResourceKind });
+
+				ToolBar toolBar = ExplorerHost.Get<ToolBar>(bench.Control, "toolBar1");
+				bench.Explorer.RefreshComponentManager();
+				Assert.False(bench.Tree.Enabled || toolBar.Enabled, "tree or tool bar left enabled while busy");
+				ExplorerHost.WaitFor(() => bench.Tree.Enabled && toolBar.Enabled, "the refresh to end");
 			}
 		}
 

@@ -1610,7 +1610,7 @@ namespace Agilent.TMDeveloper.ComponentModel.Services.Utility
 
         internal void TransitionToRefreshing()
         {
-            UpdateControlStates(true, true, "Busy...");
+            UpdateControlStates(false, false, "Busy...");
 			
             // Call BeginInvoke to make sure this gets done after the component manager actually 
             // changes to the "busy" state, it needs to be after that to do any good.
